@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using SolreRel.SDK.NETStandard2_0.Devices;
+
+namespace SolreRel.SDK.NETStandard2_0.ImageAuthentication
+{
+    /// <summary>
+    /// Used to apply tests to images for checking if they are original
+    /// </summary>
+    public class NS20_CImageAuthentication
+    {
+        #region Declarations
+
+        public SolreRel.SDK.ImageAuthentication.CImageAuthentication mN48_ImageAuthentication;
+
+        #endregion
+
+        #region Constructors
+
+        /// <summary>
+        /// Creates class that will be used to execute tests to images
+        /// </summary>
+        /// <param name="pDevices">Object that has instances of scanner devices which is used to reach images while executing tests</param>
+        public NS20_CImageAuthentication(SolreRel.SDK.NETStandard2_0.Devices.NS20_CDevices pDevices)
+        {
+            // The inner devices object is passed straight through, so pDevices must already hold
+            // its inner instance.
+            mN48_ImageAuthentication = new SolreRel.SDK.ImageAuthentication.CImageAuthentication(pDevices.mN48_Devices);
+        }
+
+        #endregion
+
+        #region Test Operations
+
+        /// <summary>
+        /// Applies ultraviolet test to the scanned image
+        /// </summary>
+        /// <param name="TemplateName">Template name which is used to scan</param>
+        /// <param name="eDocumentSide">Document side which is used to search ultraviolet</param>
+        /// <param name="FrontUVImage">Gets the ultraviolet image as byte array</param>
+        /// <returns>Returns the results for ultraviolet test</returns>
+        public SUltravioletDocumentDetectionResult DetectUltraviolet(string TemplateName, EDocumentImageSide eDocumentSide, ref Byte[] FrontUVImage)
+        {
+            SUltravioletDocumentDetectionResult _result = new SUltravioletDocumentDetectionResult();
+
+            // This instance is overwritten by the call result below, so only its type matters
+            // here.
+            SolreRel.SDK.ImageAuthentication.SUltravioletDocumentDetectionResult _NResult = new SolreRel.SDK.ImageAuthentication.SUltravioletDocumentDetectionResult();
+
+            // The inner call is made with an empty string as its last argument, and FrontUVImage
+            // is passed by ref, so the caller's array may be replaced by the one the inner call
+            // sets.
+            _NResult = this.mN48_ImageAuthentication.DetectUltraviolet(TemplateName, eDocumentSide, ref FrontUVImage, "");
+
+            _result.IsSuccessful = _NResult.IsSuccessful;
+            _result.Confidence = _NResult.Confidence;
+            _result.IsUltravioletFound = _NResult.IsUltravioletFound;
+            _result.TestKind = _NResult.TestKind;
+
+            // A null stamp list from the inner result stays null here rather than becoming an
+            // empty list, so callers must check for null; an empty inner list gives an empty list.
+            if (_NResult.StampDetectionResults != null)
+            {
+                _result.StampDetectionResults = new List<SUltravioletStampDetectionResult>();
+                SUltravioletStampDetectionResult _Ssdr;
+                foreach (SolreRel.SDK.ImageAuthentication.SUltravioletStampDetectionResult _nsdr in _NResult.StampDetectionResults)
+                {
+                    SolreRel.SDK.ImageAuthentication.SUltravioletStampDetectionResult _sdr = _nsdr;
+                    _Ssdr = new SUltravioletStampDetectionResult();
+                    _Ssdr.Confidence = _sdr.Confidence;
+                    _Ssdr.IsSuccessful = _sdr.IsSuccessful;
+                    _Ssdr.IsUltravioletFound = _sdr.IsUltravioletFound;
+                    // Each rectangle field is copied one by one because the wrapper and inner
+                    // rectangle are distinct struct types.
+                    _Ssdr.Location = new SUltravioletStampRectangle();
+                    _Ssdr.Location.Left = _sdr.Location.Left;
+                    _Ssdr.Location.Top = _sdr.Location.Top;
+                    _Ssdr.Location.Width = _sdr.Location.Width;
+                    _Ssdr.Location.Height = _sdr.Location.Height;
+                    // The stamp image array is assigned, not copied, so this result and the inner
+                    // result refer to the same bytes.
+                    _Ssdr.StampImageBytes = _sdr.StampImageBytes;
+                    _result.StampDetectionResults.Add(_Ssdr);
+                }
+            }
+            return _result;
+        }
+        #endregion
+    }
+}
