@@ -160,9 +160,8 @@ namespace Calrefen.Scan
         /// <remarks>Event delegates are executed on a separate worker thread.</remarks>
         public MrzHandler OnMrzRaw
         {
-            // This writes the same field as OnMrz but does not refresh the event filter. The
-            // change reaches the native side on the next refresh from any other member.
-            set { onMrz = value; }
+            // This writes the same field as OnMrz and refreshes the event filter.
+            set { onMrz = value; updateEventFilter(); }
         }
 
         /// <summary>
@@ -340,6 +339,7 @@ namespace Calrefen.Scan
             if (_raiseSnapshotEvent != null) filter |= 0x08;
             if (OnProgress != null) filter |= 0x10;
             if (_raiseProgressEvent != null) filter |= 0x10;
+            if (_raiseSnapshotCompletedEvent != null) filter |= 0x20;
             // The whole mask is sent each time, so bits for removed listeners are cleared.
             ScanApiNative.DeviceSetEventFilter(handle, filter);
         }

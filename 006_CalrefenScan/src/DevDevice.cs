@@ -4,6 +4,7 @@ using System.Text;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
+using Exception = Calrefen.Scan.ApiException;
 
 namespace Calrefen.Scan
 {
@@ -183,6 +184,7 @@ namespace Calrefen.Scan
         }
 
         private OnProximity currentHandler = null;
+        private OnDsmLog currentDsmHandler = null;
 
         // ======================================
         // Constructors
@@ -675,7 +677,7 @@ namespace Calrefen.Scan
             Exception.AssertTrue(CalrefenScanNative.Dev_CalibrateColor(Handle, flags, IntPtr.Zero));
         }
 
-        public void CalibrateGeometry(CalibrationFlag flags = CalibrationFlag.AutoColorWhite)
+        public void CalibrateGeometry(CalibrationFlag flags = CalibrationFlag.AutoGeometry)
         {
             Exception.AssertTrue(CalrefenScanNative.Dev_CalibrateGeometry(Handle, flags, IntPtr.Zero));
         }
@@ -775,7 +777,9 @@ namespace Calrefen.Scan
         
         public void SetDsmLogHandler(OnDsmLog handler)
         {
-            Exception.AssertTrue(CalrefenScanNative.Dev_SetDsmLogHandler(Handle, handler));
+            // Kept in a field, like currentHandler, so the GC cannot collect it while native code holds it.
+            currentDsmHandler = handler;
+            Exception.AssertTrue(CalrefenScanNative.Dev_SetDsmLogHandler(Handle, currentDsmHandler));
         }
         
 

@@ -18,7 +18,7 @@ namespace Tests.Common
             get
             {
                 string dir = AppDomain.CurrentDomain.BaseDirectory;
-                while (dir != null && !File.Exists(Path.Combine(dir, "DeviceUpdater.sln")))
+                while (dir != null && !File.Exists(Path.Combine(dir, "DeviceUpdater.slnx")))
                     dir = Path.GetDirectoryName(dir);
                 return dir;
             }
