@@ -46,7 +46,7 @@ namespace SolreRel.SDK.NETStandard2_0.OCR
             SOCRProcessResults ocrResults = new SOCRProcessResults();
             // The SDK call runs before any local work, so an exception from it leaves nothing
             // partly filled in. The result struct is returned only after every field is copied.
-            var solreRelResults = mN48_COCR.ProcessImage(strFrontImage, strBackImage, frontIRImage, frontUVImage, barcodeEnable, ocrMode);
+            var solreRelResults = mN48_COCR.ProcessImage(strFrontImage, strBackImage, frontIRImage, frontUVImage, (SolreRel.SDK.OCR.EBarcodeProcessMode)barcodeEnable, (SolreRel.SDK.OCR.EOCRProcessMode)ocrMode);
 
             ocrResults.CardType = solreRelResults.CardType;
             ocrResults.Country = solreRelResults.Country;
@@ -82,11 +82,11 @@ namespace SolreRel.SDK.NETStandard2_0.OCR
                 {
                     SOCRfield = new SOCRField();
                     SOCRfield.Aoi = field.Aoi;
-                    SOCRfield.FieldBinarySource = field.FieldBinarySource;
-                    SOCRfield.FieldSource = field.FieldSource;
+                    SOCRfield.FieldBinarySource = (EFieldBinarySource)field.FieldBinarySource;
+                    SOCRfield.FieldSource = (EFieldSource)field.FieldSource;
                     SOCRfield.Label = field.Label;
                     SOCRfield.Score = field.Score;
-                    SOCRfield.Side = field.Side;
+                    SOCRfield.Side = (EDocSide)field.Side;
                     SOCRfield.Text = field.Text;
                     ocrResults.mFields.Add(SOCRfield);
                 }
@@ -121,7 +121,7 @@ namespace SolreRel.SDK.NETStandard2_0.OCR
             // Unlike the file path overload, this one derives the format from the front buffer's
             // content or data URI. A null front buffer is not guarded before
             // GetImageExtensionFromBase64.
-            var solreRelResults = mN48_COCR.ProcessImageBuffer(strFrontImageBase64, strBackImageBase64, frontIRImageBase64, frontUVImageBase64, barcodeEnable, ocrMode);
+            var solreRelResults = mN48_COCR.ProcessImageBuffer(strFrontImageBase64, strBackImageBase64, frontIRImageBase64, frontUVImageBase64, (SolreRel.SDK.OCR.EBarcodeProcessMode)barcodeEnable, (SolreRel.SDK.OCR.EOCRProcessMode)ocrMode);
 
             ocrResults.CardType = solreRelResults.CardType;
             ocrResults.Country = solreRelResults.Country;
@@ -143,11 +143,11 @@ namespace SolreRel.SDK.NETStandard2_0.OCR
                 {
                     SOCRfield = new SOCRField();
                     SOCRfield.Aoi = field.Aoi;
-                    SOCRfield.FieldBinarySource = field.FieldBinarySource;
-                    SOCRfield.FieldSource = field.FieldSource;
+                    SOCRfield.FieldBinarySource = (EFieldBinarySource)field.FieldBinarySource;
+                    SOCRfield.FieldSource = (EFieldSource)field.FieldSource;
                     SOCRfield.Label = field.Label;
                     SOCRfield.Score = field.Score;
-                    SOCRfield.Side = field.Side;
+                    SOCRfield.Side = (EDocSide)field.Side;
                     SOCRfield.Text = field.Text;
                     ocrResults.mFields.Add(SOCRfield);
                 }
@@ -215,7 +215,7 @@ namespace SolreRel.SDK.NETStandard2_0.OCR
         #endregion
         public void SetColorSexFormat(EDataExtractFormat eDataExtractFormat)
         {
-            mN48_COCR.SetColorSexFormat(eDataExtractFormat);
+            mN48_COCR.SetColorSexFormat((SolreRel.SDK.OCR.EDataExtractFormat)eDataExtractFormat);
         }
         public void SetDateFormat(SOCR_DateField_ExtractFormat sOCR_DateField_ExtractFormat)
         {
@@ -224,7 +224,7 @@ namespace SolreRel.SDK.NETStandard2_0.OCR
             // one.
             SolreRel.SDK.OCR.SOCR_DateField_ExtractFormat tempSOCR_DateField_ExtractFormat = new SolreRel.SDK.OCR.SOCR_DateField_ExtractFormat();
             tempSOCR_DateField_ExtractFormat.DateFormat = sOCR_DateField_ExtractFormat.DateFormat;
-            tempSOCR_DateField_ExtractFormat.ExtractMode = sOCR_DateField_ExtractFormat.ExtractMode;
+            tempSOCR_DateField_ExtractFormat.ExtractMode = (SolreRel.SDK.OCR.EDataExtractFormat)sOCR_DateField_ExtractFormat.ExtractMode;
 
             mN48_COCR.SetDateFormat(tempSOCR_DateField_ExtractFormat);
         }
@@ -233,8 +233,8 @@ namespace SolreRel.SDK.NETStandard2_0.OCR
             // The SDK's measure struct is filled member by member for the same reason as the date
             // format above.
             SolreRel.SDK.OCR.SOCR_MeasureField_ExtractFormat tempSOCR_MeasureField_ExtractFormat = new SolreRel.SDK.OCR.SOCR_MeasureField_ExtractFormat();
-            tempSOCR_MeasureField_ExtractFormat.ExtractMode = sOCR_MeasureField_ExtractFormat.ExtractMode;
-            tempSOCR_MeasureField_ExtractFormat.MeasureFormat = sOCR_MeasureField_ExtractFormat.MeasureFormat;
+            tempSOCR_MeasureField_ExtractFormat.ExtractMode = (SolreRel.SDK.OCR.EDataExtractFormat)sOCR_MeasureField_ExtractFormat.ExtractMode;
+            tempSOCR_MeasureField_ExtractFormat.MeasureFormat = (SolreRel.SDK.OCR.EMeasureFormat)sOCR_MeasureField_ExtractFormat.MeasureFormat;
 
             mN48_COCR.SetMeasureSystem(tempSOCR_MeasureField_ExtractFormat);
         }

@@ -33,7 +33,7 @@ namespace SolreRel.SDK.NETStandard2_0.Document
       */
         public SDK.Document.FieldName GetFieldName(EFieldID nFieldID)
         {
-            return mN48_Document.GetFieldName(nFieldID);
+            return mN48_Document.GetFieldName((SDK.Document.EFieldID)nFieldID);
         }
 
         /**
@@ -101,7 +101,7 @@ namespace SolreRel.SDK.NETStandard2_0.Document
             sDocumentInfo.DocumentCountry.ISOCode2 = NS48_sDocumentInfo.DocumentCountry.ISOCode2;
             sDocumentInfo.DocumentCountry.ISOCode3 = NS48_sDocumentInfo.DocumentCountry.ISOCode3;
             sDocumentInfo.DocumentCountry.Name = NS48_sDocumentInfo.DocumentCountry.Name;
-            sDocumentInfo.DocumentCountry.Region = NS48_sDocumentInfo.DocumentCountry.Region;
+            sDocumentInfo.DocumentCountry.Region = (EDocumentRegion)NS48_sDocumentInfo.DocumentCountry.Region;
 
             // DocumentNationality is assigned member by member into the caller's existing struct,
             // so it is not reset first the way DocumentCountry is.
@@ -109,10 +109,10 @@ namespace SolreRel.SDK.NETStandard2_0.Document
             sDocumentInfo.DocumentNationality.ISOCode2 = NS48_sDocumentInfo.DocumentNationality.ISOCode2;
             sDocumentInfo.DocumentNationality.ISOCode3 = NS48_sDocumentInfo.DocumentNationality.ISOCode3;
             sDocumentInfo.DocumentNationality.Name = NS48_sDocumentInfo.DocumentNationality.Name;
-            sDocumentInfo.DocumentNationality.Region = NS48_sDocumentInfo.DocumentNationality.Region;
+            sDocumentInfo.DocumentNationality.Region = (EDocumentRegion)NS48_sDocumentInfo.DocumentNationality.Region;
 
-            sDocumentInfo.DocumentRegion = NS48_sDocumentInfo.DocumentRegion;
-            sDocumentInfo.DocumentSide = NS48_sDocumentInfo.DocumentSide;
+            sDocumentInfo.DocumentRegion = (EDocumentRegion)NS48_sDocumentInfo.DocumentRegion;
+            sDocumentInfo.DocumentSide = (EDocumentSide)NS48_sDocumentInfo.DocumentSide;
             sDocumentInfo.DocumentState = NS48_sDocumentInfo.DocumentState;
             sDocumentInfo.DocumentType = NS48_sDocumentInfo.DocumentType;
             sDocumentInfo.FaceImage = NS48_sDocumentInfo.GetImageAsByteArray(SDK.OCR.EOCRDocumentImageType.FaceImage, sExtension);

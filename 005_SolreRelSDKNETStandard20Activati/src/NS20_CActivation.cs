@@ -227,7 +227,7 @@ namespace SolreRel.SDK.NETStandard2_0.Activation
         {
             // The inner call's result is returned as it is, so a value outside the named members,
             // including Unknown, reaches the caller unchanged.
-            return mN48_Activation.LicenseType();
+            return (ELicenseType)mN48_Activation.LicenseType();
         }
         /// <summary>
         /// _NLWebAPI_

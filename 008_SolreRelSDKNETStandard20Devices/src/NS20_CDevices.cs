@@ -113,7 +113,7 @@ namespace SolreRel.SDK.NETStandard2_0.Devices
         /// </summary>
         public int ConnectDevice(EScanDevice eScanDevice)
         {
-            return mN48_Devices.ConnectDevice(eScanDevice);
+            return mN48_Devices.ConnectDevice((SDK.Devices.EScanDevice)eScanDevice);
         }
 
         public void DisconnectDevice()
@@ -223,12 +223,12 @@ namespace SolreRel.SDK.NETStandard2_0.Devices
 
         public int IDSnap2000_SetLed(EIDSnap2000LedLight nLed)
         {
-            return mN48_Devices.IDSnap2000_SetLed(nLed);
+            return mN48_Devices.IDSnap2000_SetLed((SDK.Devices.EIDSnap2000LedLight)nLed);
         }
 
         public int IDSnap2000_SetSensorLight(EIDSnap2000CameraSensorLight nCameraSensorLight)
         {
-            return mN48_Devices.IDSnap2000_SetSensorLight(nCameraSensorLight);
+            return mN48_Devices.IDSnap2000_SetSensorLight((SDK.Devices.EIDSnap2000CameraSensorLight)nCameraSensorLight);
         }
 
         public void IDSnap2000_SetUseDeviceCrop(bool bVal)
@@ -241,12 +241,12 @@ namespace SolreRel.SDK.NETStandard2_0.Devices
         /// </summary>
         public EIDSnap850DX_RetVal IDSnap850DX_FWUpgrade(char[] fwPath)
         {
-            return mN48_Devices.IDSnap850DX_FWUpgrade(fwPath);
+            return (EIDSnap850DX_RetVal)mN48_Devices.IDSnap850DX_FWUpgrade(fwPath);
         }
 
         public EIDSnap850DX_RetVal IDSnap850DX_SetCardScanStatus(EIDSnap850DX_MOVE_CARD_AFTER_SCAN iType)
         {
-            return mN48_Devices.IDSnap850DX_SetCardScanStatus(iType);
+            return (EIDSnap850DX_RetVal)mN48_Devices.IDSnap850DX_SetCardScanStatus((SDK.Devices.EIDSnap850DX_MOVE_CARD_AFTER_SCAN)iType);
         }
 
         /// <summary>
@@ -318,7 +318,7 @@ namespace SolreRel.SDK.NETStandard2_0.Devices
             request.FrontVisible = sScanRequest.FrontVisible;
             request.ImageFormat = sScanRequest.ImageFormat;
             request.KeepNonCropImages = sScanRequest.KeepNonCropImages;
-            request.reserved = sScanRequest.reserved;
+            request.reserved = (SDK.Devices.EReservedValue)sScanRequest.reserved;
 
             // This status is returned as is; results.ReturnValue is copied separately and may
             // differ from it.
@@ -330,7 +330,7 @@ namespace SolreRel.SDK.NETStandard2_0.Devices
             sScanResults.FrontImage = results.FrontImage;
             sScanResults.FrontIRImage = results.FrontIRImage;
             sScanResults.FrontUVImage = results.FrontUVImage;
-            sScanResults.reserved = results.reserved;
+            sScanResults.reserved = (EReservedValue)results.reserved;
             sScanResults.ReturnValue = results.ReturnValue;
             return status;
         }
@@ -352,7 +352,7 @@ namespace SolreRel.SDK.NETStandard2_0.Devices
             result.FrontImage = sr.FrontImage;
             result.FrontIRImage = sr.FrontIRImage;
             result.FrontUVImage = sr.FrontUVImage;
-            result.reserved = sr.reserved;
+            result.reserved = (EReservedValue)sr.reserved;
             result.ReturnValue = sr.ReturnValue;
 
             return result;
@@ -379,17 +379,17 @@ namespace SolreRel.SDK.NETStandard2_0.Devices
 
         public void SetDuplexScanSide(EDX_SCAN_SIDE scanSide)
         {
-            mN48_Devices.SetDuplexScanSide(scanSide);
+            mN48_Devices.SetDuplexScanSide((SDK.Devices.EDX_SCAN_SIDE)scanSide);
         }
 
         public void SetImageDPI(EImageDPI imageDPI)
         {
-            mN48_Devices.SetImageDPI(imageDPI);
+            mN48_Devices.SetImageDPI((SDK.Devices.EImageDPI)imageDPI);
         }
 
         public void SetImageType(EImageType imageType)
         {
-            mN48_Devices.SetImageType(imageType);
+            mN48_Devices.SetImageType((SDK.Devices.EImageType)imageType);
         }
 
         public void SetTwainScanShowUI(bool bVal)
@@ -427,7 +427,7 @@ namespace SolreRel.SDK.NETStandard2_0.Devices
 
         public void WriteToLog(string strText, ELogType ELogType)
         {
-            mN48_Devices.WriteToLog(strText, ELogType);
+            mN48_Devices.WriteToLog(strText, (SDK.Devices.ELogType)ELogType);
         }
 
         // pass through events
@@ -488,9 +488,9 @@ namespace SolreRel.SDK.NETStandard2_0.Devices
             sCalrefenIconFeedback.BuzzerFrequency = fb.BuzzerFrequency;
             sCalrefenIconFeedback.BuzzerHighTime = fb.BuzzerHighTime;
             sCalrefenIconFeedback.BuzzerLowTime = fb.BuzzerLowTime;
-            sCalrefenIconFeedback.LedColor = fb.LedColor;
+            sCalrefenIconFeedback.LedColor = (SDK.Devices.ECalrefenIconLedColor)fb.LedColor;
             sCalrefenIconFeedback.LedDuration = fb.LedDuration;
-            sCalrefenIconFeedback.LedUsage = fb.LedUsage;
+            sCalrefenIconFeedback.LedUsage = (SDK.Devices.ECalrefenIconLedUsage)fb.LedUsage;
 
             mN48_Devices.CalrefenIcon_RunDeviceFeedback(sCalrefenIconFeedback);
         }
@@ -570,12 +570,12 @@ namespace SolreRel.SDK.NETStandard2_0.Devices
         public void CalrefenPenta_SetAndRunDeviceLed(bool active, SCalrefenPentaLedSettings settings)
         {
             SDK.Devices.SCalrefenPentaLedSettings dPlSettings = new SDK.Devices.SCalrefenPentaLedSettings();
-            dPlSettings.Color = settings.Color;
+            dPlSettings.Color = (SDK.Devices.ECalrefenPentaLedColor)settings.Color;
             dPlSettings.Duration = settings.Duration;
             dPlSettings.Enabled = settings.Enabled;
             dPlSettings.HighTime = settings.HighTime;
             dPlSettings.LowTime = settings.LowTime;
-            dPlSettings.Usage = settings.Usage;
+            dPlSettings.Usage = (SDK.Devices.ECalrefenPentaLedUsage)settings.Usage;
 
             mN48_Devices.CalrefenPenta_SetAndRunDeviceLed(active, dPlSettings);
         }
@@ -590,12 +590,12 @@ namespace SolreRel.SDK.NETStandard2_0.Devices
 
             dPlSettings2 = mN48_Devices.CalrefenPenta_GetDeviceLedSettings(active);
 
-            dPlSettings.Color = dPlSettings2.Color;
+            dPlSettings.Color = (ECalrefenPentaLedColor)dPlSettings2.Color;
             dPlSettings.Duration = dPlSettings2.Duration;
             dPlSettings.Enabled = dPlSettings2.Enabled;
             dPlSettings.HighTime = dPlSettings2.HighTime;
             dPlSettings.LowTime = dPlSettings2.LowTime;
-            dPlSettings.Usage = dPlSettings2.Usage;
+            dPlSettings.Usage = (ECalrefenPentaLedUsage)dPlSettings2.Usage;
 
             return dPlSettings;
         }

@@ -43,7 +43,7 @@ namespace SolreRel.SDK.NETStandard2_0.Barcode
                 {
                     p_barcodeField = new SolreRel.SDK.Barcode.SBarcodeField();
 
-                    p_barcodeField.BarcodeType = tmpBF.BarcodeType;
+                    p_barcodeField.BarcodeType = (SolreRel.SDK.Barcode.EBarcodeType)tmpBF.BarcodeType;
                     p_barcodeField.Title = tmpBF.Title;
                     p_barcodeField.Value = tmpBF.Value;
 
@@ -67,7 +67,7 @@ namespace SolreRel.SDK.NETStandard2_0.Barcode
                 {
                     p_barcodeField = new SBarcodeField();
 
-                    p_barcodeField.BarcodeType = tmpBF.BarcodeType;
+                    p_barcodeField.BarcodeType = (EBarcodeType)tmpBF.BarcodeType;
                     p_barcodeField.Title = tmpBF.Title;
                     p_barcodeField.Value = tmpBF.Value;
 
@@ -100,7 +100,7 @@ namespace SolreRel.SDK.NETStandard2_0.Barcode
                 {
                     p_barcodeField = new SolreRel.SDK.Barcode.SBarcodeField();
 
-                    p_barcodeField.BarcodeType = tmpBF.BarcodeType;
+                    p_barcodeField.BarcodeType = (SolreRel.SDK.Barcode.EBarcodeType)tmpBF.BarcodeType;
                     p_barcodeField.Title = tmpBF.Title;
                     p_barcodeField.Value = tmpBF.Value;
 
@@ -122,7 +122,7 @@ namespace SolreRel.SDK.NETStandard2_0.Barcode
                 {
                     p_barcodeField = new SBarcodeField();
 
-                    p_barcodeField.BarcodeType = tmpBF.BarcodeType;
+                    p_barcodeField.BarcodeType = (EBarcodeType)tmpBF.BarcodeType;
                     p_barcodeField.Title = tmpBF.Title;
                     p_barcodeField.Value = tmpBF.Value;
 

@@ -68,11 +68,11 @@ namespace SolreRel.SDK.NETStandard2_0.Authentication
             lsCountryInfo.ISOCode2 = psDocumentInfo.DocumentCountry.ISOCode2;
             lsCountryInfo.ISOCode3 = psDocumentInfo.DocumentCountry.ISOCode3;
             lsCountryInfo.Name = psDocumentInfo.DocumentCountry.Name;
-            lsCountryInfo.Region = psDocumentInfo.DocumentCountry.Region;
+            lsCountryInfo.Region = (SDK.Document.EDocumentRegion)psDocumentInfo.DocumentCountry.Region;
             lsDocumentInfo.DocumentCountry = lsCountryInfo;
             lsDocumentInfo.DocumentNationality = lsNationalityInfo;
 
-            lsDocumentInfo.DocumentSide = psDocumentInfo.DocumentSide;
+            lsDocumentInfo.DocumentSide = (SDK.Document.EDocumentSide)psDocumentInfo.DocumentSide;
             lsDocumentInfo.DocumentState = psDocumentInfo.DocumentState;
             lsDocumentInfo.DocumentType = psDocumentInfo.DocumentType;
             lsDocumentInfo.SetImage(ref psDocumentInfo.FaceImage, SDK.OCR.EOCRDocumentImageType.FACE);
@@ -106,11 +106,9 @@ namespace SolreRel.SDK.NETStandard2_0.Authentication
             
             lsDocumentInfoBack.SetImage(ref psDocumentInfoBack.BackImage, SDK.OCR.EOCRDocumentImageType.BACK);
             lsDocumentInfoBack.DocumentClassification = psDocumentInfoBack.DocumentClassification;
-            lsDocumentInfoBack.DocumentCountry = new SDK.Document.SCountryInfo() { Code = psDocumentInfoBack.DocumentCountry.Code, ISOCode2 = psDocumentInfoBack.DocumentCountry.ISOCode2, ISOCode3 = psDocumentInfoBack.DocumentCountry.ISOCode3, Name = psDocumentInfoBack.DocumentCountry.Name, Region = psDocumentInfoBack.DocumentCountry.Region };
-            // This reads from the target's own nationality, not from the back input, so the back
-            // side's nationality is not carried over.
-            lsDocumentInfoBack.DocumentNationality = new SDK.Document.SNationalityInfo() { Code = lsDocumentInfoBack.DocumentNationality.Code, ISOCode2 = lsDocumentInfoBack.DocumentNationality.ISOCode2, ISOCode3 = lsDocumentInfoBack.DocumentNationality.ISOCode3, Name = lsDocumentInfoBack.DocumentNationality.Name, Region = lsDocumentInfoBack.DocumentNationality.Region };
-            lsDocumentInfoBack.DocumentSide = psDocumentInfoBack.DocumentSide;
+            lsDocumentInfoBack.DocumentCountry = new SDK.Document.SCountryInfo() { Code = psDocumentInfoBack.DocumentCountry.Code, ISOCode2 = psDocumentInfoBack.DocumentCountry.ISOCode2, ISOCode3 = psDocumentInfoBack.DocumentCountry.ISOCode3, Name = psDocumentInfoBack.DocumentCountry.Name, Region = (SDK.Document.EDocumentRegion)psDocumentInfoBack.DocumentCountry.Region };
+            lsDocumentInfoBack.DocumentNationality = new SDK.Document.SNationalityInfo() { Code = psDocumentInfoBack.DocumentNationality.Code, ISOCode2 = psDocumentInfoBack.DocumentNationality.ISOCode2, ISOCode3 = psDocumentInfoBack.DocumentNationality.ISOCode3, Name = psDocumentInfoBack.DocumentNationality.Name, Region = (SDK.Document.EDocumentRegion)psDocumentInfoBack.DocumentNationality.Region };
+            lsDocumentInfoBack.DocumentSide = (SDK.Document.EDocumentSide)psDocumentInfoBack.DocumentSide;
             lsDocumentInfoBack.DocumentState = psDocumentInfoBack.DocumentState;
             lsDocumentInfoBack.DocumentType = psDocumentInfoBack.DocumentType;
             lsDocumentInfoBack.SetImage(ref psDocumentInfoBack.FaceImage, SDK.OCR.EOCRDocumentImageType.FACE);
@@ -148,7 +146,7 @@ namespace SolreRel.SDK.NETStandard2_0.Authentication
                 foreach (var loField in psRawFields)
                 {
                     SDK.Barcode.SBarcodeField loFieldC = new SDK.Barcode.SBarcodeField();
-                    loFieldC.BarcodeType = loField.BarcodeType;
+                    loFieldC.BarcodeType = (SDK.Barcode.EBarcodeType)loField.BarcodeType;
                     loFieldC.Title = loField.Title;
                     loFieldC.Value = loField.Value;
                     lsRawFields.Add(loFieldC);

@@ -50,12 +50,12 @@ namespace SolreRel.SDK.NETStandard2_0.ImageAuthentication
             // The inner call is made with an empty string as its last argument, and FrontUVImage
             // is passed by ref, so the caller's array may be replaced by the one the inner call
             // sets.
-            _NResult = this.mN48_ImageAuthentication.DetectUltraviolet(TemplateName, eDocumentSide, ref FrontUVImage, "");
+            _NResult = this.mN48_ImageAuthentication.DetectUltraviolet(TemplateName, (SolreRel.SDK.ImageAuthentication.EDocumentImageSide)eDocumentSide, ref FrontUVImage, "");
 
             _result.IsSuccessful = _NResult.IsSuccessful;
             _result.Confidence = _NResult.Confidence;
             _result.IsUltravioletFound = _NResult.IsUltravioletFound;
-            _result.TestKind = _NResult.TestKind;
+            _result.TestKind = (EUltravioletDetectionKind)_NResult.TestKind;
 
             // A null stamp list from the inner result stays null here rather than becoming an
             // empty list, so callers must check for null; an empty inner list gives an empty list.
