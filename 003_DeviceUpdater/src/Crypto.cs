@@ -227,4 +227,11 @@ namespace DeviceUpdater
 
         #endregion
     }
+
+    /// <summary>
+    /// Kind of a key the licensing library holds; the values are the library's.
+    /// </summary>
+    public enum KeyType
+    {
+    }
 }

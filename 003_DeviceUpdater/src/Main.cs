@@ -28,7 +28,7 @@ namespace DeviceUpdater
     {
         #region fields
 
-        private static readonly ILog _log = LogManager.GetLogger(typeof(PageScanDevice));
+        private static readonly ILog _log = LogManager.GetLogger(typeof(Main));
         private bool _adminMode;
         private readonly Timer _clockTimer = new Timer();
         private string _currentFirmwareHex = "";
@@ -900,7 +900,11 @@ namespace DeviceUpdater
                         // transfer starts.
                         _updateInProgress = true;
                         UpdateGui();
-                        MainController.Instance.SetBootloader(fileBootloader);
+                        if (!MainController.Instance.SetBootloader(fileBootloader))
+                        {
+                            _updateInProgress = false;
+                            UpdateGui();
+                        }
                     }
                 }
                 else
@@ -910,6 +914,7 @@ namespace DeviceUpdater
             }
             catch (Exception ex)
             {
+                _updateInProgress = false;
                 UpdateGui();
                 _log.Error(ex);
                 throw;
@@ -1029,7 +1034,11 @@ namespace DeviceUpdater
 
                         _updateInProgress = true;
                         UpdateGui();
-                        MainController.Instance.SetConfig(fileConfig);
+                        if (!MainController.Instance.SetConfig(fileConfig))
+                        {
+                            _updateInProgress = false;
+                            UpdateGui();
+                        }
                     }
                 }
                 else
@@ -1039,6 +1048,7 @@ namespace DeviceUpdater
             }
             catch (Exception ex)
             {
+                _updateInProgress = false;
                 UpdateGui();
                 _log.Error(ex);
             }
@@ -1121,6 +1131,7 @@ namespace DeviceUpdater
                         {
                             if (!MainController.Instance.SetFirmwareStream(fs))
                             {
+                                _updateInProgress = false;
                                 UpdateGui();
                             }
                         }
@@ -1130,10 +1141,11 @@ namespace DeviceUpdater
                             int numBytesToRead = Convert.ToInt32(fs.Length);
                             fs.Read(fileFirmware, 0, numBytesToRead);
                             fs.Close();
-                            // A false return means the update did not start. UpdateGui then runs,
-                            // although the in-progress flag is still set.
+                            // A false return means the update did not start, so the in-progress
+                            // flag is cleared again.
                             if (!MainController.Instance.SetFirmware(fileFirmware))
                             {
+                                _updateInProgress = false;
                                 UpdateGui();
                             }
                         }
@@ -1146,6 +1158,7 @@ namespace DeviceUpdater
             }
             catch (Exception ex)
             {
+                _updateInProgress = false;
                 UpdateGui();
                 _log.Error(ex);
             }
@@ -1293,9 +1306,8 @@ namespace DeviceUpdater
                     proceed = false;
                 }
 
-                // Whatever the schema check above decided, this answer alone decides whether the
-                // default configuration is sent.
-                proceed = MessageBox.Show(this, "The RFID configuration will be reset to factory defaults. Continue?", "RFID configuration reset", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes;
+                // The user is asked only when the default passed the schema check.
+                proceed = proceed && MessageBox.Show(this, "The RFID configuration will be reset to factory defaults. Continue?", "RFID configuration reset", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes;
 
                 if (proceed)
                 {
@@ -1729,6 +1741,7 @@ namespace DeviceUpdater
                         // refreshed.
                         if (!MainController.Instance.SetBarcodeFirmware(fileFirmware))
                         {
+                            _updateInProgress = false;
                             UpdateGui();
                         }
                     }
@@ -1740,6 +1753,7 @@ namespace DeviceUpdater
             }
             catch (Exception ex)
             {
+                _updateInProgress = false;
                 UpdateGui();
                 _log.Error(ex);
             }

@@ -8,7 +8,7 @@ namespace DeviceUpdater.Utils
         /// Runs code on the control's thread and waits. With a null control, or when already on
         /// that thread, it runs inline.
         /// </summary>
-        public static void UIThread(Control control, MethodInvoker code)
+        public static void UIThread(this Control control, MethodInvoker code)
         {
             if (control != null && control.InvokeRequired)
             {
