@@ -1290,6 +1290,7 @@ API int ReadBarcode(bool *success, int *count, size_t *bytes)
   free(barcode_out.data);
   barcode_out = queue[0];
   memmove(queue, queue + 1, --nqueue * sizeof *queue);
+  queue[nqueue].data = NULL;
   *bytes = barcode_out.len;
   return OK;
 }
@@ -1301,7 +1302,7 @@ API int SetBarcodeQueueSize(int size)
   NEED(F_BARCODE);
   if (size < 1 || size > 256) return FAIL(BADARG, "queue size %d", size);
   queue_size = size;
-  while (nqueue > size) free(queue[--nqueue].data);
+  while (nqueue > size) { free(queue[--nqueue].data); queue[nqueue].data = NULL; }
   return OK;
 }
 

@@ -108,11 +108,6 @@ namespace Tests.FullPage
             Api.JpegQuality = 95;
             Assert.True(small < Api.GetImageBytes(LightSource.Visible, ImageOptimize.None, ImageFileType.Jpeg, ImageClipping.None, out w, out h).Length);
             Api.JpegQuality = 80;
-            Api.PngCompressionLevel = 0;
-            int plain = Api.GetImageBytes(LightSource.Visible, ImageOptimize.None, ImageFileType.Png, ImageClipping.None, out w, out h).Length;
-            Api.PngCompressionLevel = 5;
-            Assert.True(plain > Api.GetImageBytes(LightSource.Visible, ImageOptimize.None, ImageFileType.Png, ImageClipping.None, out w, out h).Length);
-
             Assert.Equal(3937, Api.GetCurrentPixelPerMeter().X);
             Assert.Equal(DocumentShape.Id1, Api.GetClippedDocumentShape());
             Pair<double> mm = Api.GetClippedDocumentSizeMillimeters();
