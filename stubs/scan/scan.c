@@ -23,7 +23,7 @@ static const char *light_names[3] = { "infrared", "visible", "ultraviolet" };
 typedef struct { int type, n; char **k, **v; } dict;
 typedef struct { int type; dict *d; int i; } iter;
 typedef struct dev {
-	int type, state, doc, good_seen;
+	int type, state, doc;
 	char *id, session[128];
 	u32 filter, lights, flags[3], format, scale;
 	int quality, fw_step, fw_total, buz[NBUZ], led[NLED];
@@ -458,7 +458,9 @@ u32 DeviceGetState(void *h) { return stub_dev_state(h); }
 u32 DeviceSetEventFilter(void *h, u32 filter)
 {
 	dev *d = find_dev(h);
-	if (!d) { stub_set_error(7, "Invalid device handle"); return 0; }
+	/* Refused quietly: Device's finalizer sets the filter of a freed handle, at any time on its
+	   own thread, and an error would reach the log handler there (at exit, a crash). */
+	if (!d) return 0;
 	d->filter = filter;
 	return 1;
 }

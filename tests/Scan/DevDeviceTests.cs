@@ -154,6 +154,7 @@ namespace Tests.Scan
                 List<string> lines = new List<string>();
                 device.SetDsmLogHandler(lines.Add);
                 GC.Collect();
+                GC.WaitForPendingFinalizers();
                 device.CalibrateGeometry();
                 Assert.Equal("CalibrateGeometry flags=0x108", lines.Single());
             }

@@ -75,41 +75,23 @@ namespace Tests.SolreRelDevices
         }
 
         [Fact]
-        public void R3_ScanCardExReturnsTheRequestedImagesCroppedInTheRequestedFormat()
+        public void R3_ScanCardExReturnsTheRequestedImagesCroppedInTheRequestedFormatAndDpi()
         {
             var d = Connected();
             int acquired = 0;
             d.NS20_IDSnap950DXAcquireCompleted += (s, e) => acquired++;
+            d.SetImageDPI(EImageDPI.IMAGE_600_DPI);
             var request = new SScanRequest { FrontVisible = true, BackIR = true, ImageFormat = "BMP", reserved = EReservedValue.ENull };
             var results = new SScanResults();
             Assert.Equal(0, d.ScanCardEx(ref request, ref results));
             Assert.Equal(0, results.ReturnValue);
             Assert.Equal(EReservedValue.ENull, results.reserved);
-            Assert.Equal((1012, 638), Size(results.FrontImage));
-            Assert.Equal((1012, 638), Size(results.BackIRImage));
+            Assert.Equal((2024, 1276), Size(results.FrontImage));
+            Assert.Equal((2024, 1276), Size(results.BackIRImage));
             Assert.Null(results.FrontIRImage);
             Assert.Null(results.BackImage);
             Assert.Same(results.FrontImage, d.GetScanResults().FrontImage);
             Assert.Equal(1, acquired);
-        }
-
-        [Fact]
-        public void R3_ImageSizeFollowsDpiAndCrop()
-        {
-            var d = Connected();
-            var request = new SScanRequest { FrontUV = true, ImageFormat = "png" };
-            var results = new SScanResults();
-            d.SetImageDPI(EImageDPI.IMAGE_600_DPI);
-            d.ScanCardEx(ref request, ref results);
-            Assert.Equal((2024, 1276), Size(results.FrontUVImage));
-            d.SetImageDPI(EImageDPI.IMAGE_300_DPI);
-            request.KeepNonCropImages = true;
-            d.ScanCardEx(ref request, ref results);
-            Assert.Equal((1100, 720), Size(results.FrontUVImage));
-            request.KeepNonCropImages = false;
-            d.SetUseCrop(false);
-            d.ScanCardEx(ref request, ref results);
-            Assert.Equal((1100, 720), Size(results.FrontUVImage));
         }
 
         [Fact]

@@ -12,7 +12,7 @@ namespace Tests.SolreRelProcessing
     static class Data
     {
         /// <summary>A Canadian (Ontario) licence: dates are CCYYMMDD.</summary>
-        public const string Aamva = "@\n\x1e\rANSI 636012080001DL00290190DLDAQX1234567\nDCSSMITH\nDACANNA\nDBB19740812\nDBA20300415\nDBD20220415\nDBC2\nDAU070 IN\nDAYBRO\nDAJON\nDCGCAN\r";
+        public const string Aamva = "@\n\x1e\rANSI 636012080001DL00290190DLDAQX1234567\nDCSSMITH\nDACANNA\nDBB19740812\nDBA20990415\nDBD20220415\nDBC2\nDAU070 IN\nDAYBRO\nDAJON\nDCGCAN\r";
 
         public static NS20_CDevices Devices()
         {

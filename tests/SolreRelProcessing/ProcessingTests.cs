@@ -17,12 +17,12 @@ namespace Tests.SolreRelProcessing
 {
     public class ProcessingTests
     {
-        static readonly string[] Passport = Data.Td3("SMITH<<ANNA", "X1234567", "740812", "300415");
+        static readonly string[] Passport = Data.Td3("SMITH<<ANNA", "X1234567", "740812", "990415");
 
         static readonly SMagneticStripeData Stripe = new SMagneticStripeData
         {
             Track1 = "%ONOTTAWA^SMITH$ANNA^1 MAIN ST^?",
-            Track2 = ";6360121234567=300419740812?",
+            Track2 = ";6360121234567=990419740812?",
             Track3 = "%!!" + "K1A0B1".PadRight(11) + "G ".PadRight(12) + "    " + "2" + "170" + "154" + "BRO" + "BRO" + "?",
         };
 
@@ -104,7 +104,7 @@ namespace Tests.SolreRelProcessing
             Assert.Equal("Ontario", f[MagneticConstants.MagFieldName_State_Full_Name]);
             Assert.Equal("SMITH", f[MagneticConstants.MagFieldName_Last_Name]);
             Assert.Equal("1234567", f[MagneticConstants.MagFieldName_DL_ID_Number]);
-            Assert.Equal("3004", f[MagneticConstants.MagFieldName_ExpirationDate]);
+            Assert.Equal("9904", f[MagneticConstants.MagFieldName_ExpirationDate]);
             Assert.Equal("19740812", f[MagneticConstants.MagFieldName_Birth_Date]);
             Assert.Equal("F", f[MagneticConstants.MagFieldName_Sex]);
             Assert.Equal("BRO", f[MagneticConstants.MagFieldName_Eye_Color]);
@@ -186,7 +186,7 @@ namespace Tests.SolreRelProcessing
         {
             var dev = Data.Devices();
             var doc = new NS20_CDocument(dev);
-            var front = Process(doc, Data.Page(Data.Td3("SMITH<<ANNA", "X1234567", "740812", "300415", badDob: true)), null);
+            var front = Process(doc, Data.Page(Data.Td3("SMITH<<ANNA", "X1234567", "740812", "990415", badDob: true)), null);
             Assert.Equal(0, front.Fields.Single(f => f.Label == "DateOfBirth").Score);
             Assert.True(front.Fields.Single(f => f.Label == "DocumentNumber").Score > 0);
             var back = new SDocumentInfo();

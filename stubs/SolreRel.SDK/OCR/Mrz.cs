@@ -138,7 +138,8 @@ namespace SolreRel.SDK.OCR
                 Add(r, "Sex", b.Substring(20, 1), 1, 20, 1, comp);
                 Add(r, "DateOfExpiry", exp, 1, 21, 6, Check(exp, Digit(b[27])));
                 string opt = b.Substring(28, n == 44 ? 14 : 7);
-                Add(r, "PersonalNumber", opt, 1, 28, opt.Length, n == 44 ? Check(opt, b[42]) : comp);
+                // An unused personal number may have a filler as its check digit.
+                Add(r, "PersonalNumber", opt, 1, 28, opt.Length, n == 44 ? Check(opt, b[42]) || b[42] == '<' && opt.Trim('<').Length == 0 : comp);
                 names = l[0].Substring(5); nameLine = 0; nameStart = 5;
             }
             else return null;
