@@ -169,6 +169,8 @@ namespace DeviceUpdater
             // The combo box binds Key as the text and the enum as the value, so SelectedValue can
             // be set and read as a BuzzerVolume directly.
             var buzzerVolume = new List<KeyValuePair<string, BuzzerVolume>> { new KeyValuePair<string, BuzzerVolume>(BuzzerVolume.Off.ToString(), BuzzerVolume.Off), new KeyValuePair<string, BuzzerVolume>(BuzzerVolume.Low.ToString(), BuzzerVolume.Low), new KeyValuePair<string, BuzzerVolume>(BuzzerVolume.Medium.ToString(), BuzzerVolume.Medium), new KeyValuePair<string, BuzzerVolume>(BuzzerVolume.Loud.ToString(), BuzzerVolume.Loud) };
+            // Under Mono a list bound while its tab is detached is never filled: give it the form's context.
+            cbBuzzerVolume.BindingContext = BindingContext;
             cbBuzzerVolume.DataSource = buzzerVolume;
             cbBuzzerVolume.DisplayMember = "Key";
             cbBuzzerVolume.ValueMember = "Value";

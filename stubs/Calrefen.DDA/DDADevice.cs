@@ -13,7 +13,7 @@ namespace Calrefen.DDA
     /// BarcodeFirmware, BuzzerVolume, RfidReader) and its configuration file config.*. What the
     /// program writes is kept in memory per folder for the run.
     /// </summary>
-    public class DDADevice : IDisposable
+    public class DDADevice
     {
         private class State
         {
@@ -110,7 +110,6 @@ namespace Calrefen.DDA
         }
 
         #region information
-        public string DevicePath { get { return Get("Path"); } }
         public int VendorId { get { return Convert.ToInt32(Get("Vid", "0"), 16); } }
         public int ProductId { get { return Convert.ToInt32(Get("Pid", "0"), 16); } }
         public uint FirmwareVersionMajor { get { return Convert.ToUInt32(Get("FirmwareMajor", "0"), 16); } }
@@ -283,11 +282,6 @@ namespace Calrefen.DDA
         public void Close()
         {
             _state = null;
-        }
-
-        public void Dispose()
-        {
-            Close();
         }
     }
 }

@@ -16,7 +16,6 @@ namespace Calrefen.DDA
     [Flags]
     public enum DDADeviceDataFlag
     {
-        DDA_DEVICEDATA_FLAG_NONE = 0,
         DDA_DEVICEDATA_FLAG_FIX_SPECIAL_BCR_FIRMWARE = 1
     }
 

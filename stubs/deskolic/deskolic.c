@@ -12,11 +12,9 @@ typedef struct prop { char *key, *val; struct prop *next; } prop;
 typedef struct { prop *props; } object;
 
 static char last_error[512];
-static int last_result;
 
 static int fail(int result, const char *fmt, const char *arg)
 {
-    last_result = result;
     snprintf(last_error, sizeof last_error, fmt, arg ? arg : "");
     return result;
 }
@@ -81,8 +79,6 @@ int DLIC_GetPropertyString(void *h, const char *key, char *buf, int size)
     strcpy(buf, p->val);
     return SUCCESS;
 }
-
-int DLIC_GetLastErrorResult(void) { return last_result; }
 
 void DLIC_GetLastErrorMessageSize(int *size) { *size = (int)strlen(last_error) + 1; }
 

@@ -63,10 +63,8 @@ static bool config_set;
 static Licence licences[64];
 static int nlicences;
 static Led leds[2];
-static int led_uses[2];
 static uint8_t ext_color;
 static Buzzer buzzer;
-static int buzzer_uses;
 static char display_text[256];
 static DisplayImage display_images[128], shown;
 static int ndisplay_images;
@@ -264,29 +262,34 @@ static void fire(int event)
   if (pthread_create(&t, NULL, deliver, &event) == 0) pthread_join(t, NULL);
 }
 
+static bool seen_plugged, seen_document;
+static pthread_mutex_t seen_lock = PTHREAD_MUTEX_INITIALIZER;
+
 /* Fires the plug (0 out, 1 in) and document (2 removed, 3 inserted) callbacks when the folders appear or disappear. */
 static void *watch(void *arg)
 {
   (void)arg;
-  bool plugged = exists(NULL), document = connected && exists("document");
   for (;;) {
     usleep(50000);
-    bool p = exists(NULL), d = connected && p && exists("document");
-    if (p != plugged) {
-      plugged = p;
-      if (!p) connected = false;
-      fire(p);
-    }
-    if (d != document) {
-      document = d;
-      fire(d ? 3 : 2);
-    }
+    pthread_mutex_lock(&seen_lock);
+    bool p = exists(NULL), d = connected && p && exists("document"), plug = p != seen_plugged, doc = d != seen_document;
+    seen_plugged = p;
+    seen_document = d;
+    if (plug && !p) connected = false;
+    pthread_mutex_unlock(&seen_lock);
+    if (plug) fire(p);
+    if (doc) fire(d ? 3 : 2);
   }
   return NULL;
 }
 
+/* The state the events start from is taken on the caller's thread when a callback is set, so a change made right after is reported. */
 static void start_watching(void)
 {
+  pthread_mutex_lock(&seen_lock);
+  seen_plugged = exists(NULL);
+  seen_document = connected && seen_plugged && exists("document");
+  pthread_mutex_unlock(&seen_lock);
   if (!watching) watching = pthread_create(&watcher, NULL, watch, NULL) == 0;
 }
 
@@ -683,7 +686,6 @@ API int UseStatusLED(bool external)
 {
   NEED(external ? F_EXTLED : -1);
   Led *l = &leds[external];
-  led_uses[external]++;
   logm(20, __func__, "%s LED %s, colour %d, usage %d, %u ms", external ? "external" : "status", l->enabled ? "on" : "off", l->color, l->usage, l->duration);
   return OK;
 }
@@ -709,7 +711,6 @@ API int GetBuzzerSettings2(Buzzer *s) { NEED(F_BUZZER); *s = buzzer; return OK; 
 API int UseBuzzer(void)
 {
   NEED(F_BUZZER);
-  buzzer_uses++;
   logm(20, __func__, "buzzer at volume %d for %d ms", buzzer.volume, buzzer.duration);
   return OK;
 }

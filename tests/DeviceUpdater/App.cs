@@ -87,7 +87,7 @@ namespace Tests.DeviceUpdater
                 Main window = MainController.MainForm;
                 if (window != null && window.IsHandleCreated && window.Visible)
                 {
-                    window.Invoke(new MethodInvoker(() =>
+                    IAsyncResult closing = window.BeginInvoke(new MethodInvoker(() =>
                     {
                         foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f != window && f.Visible).ToArray())
                         {
@@ -95,6 +95,7 @@ namespace Tests.DeviceUpdater
                             dialog.Close();
                         }
                     }));
+                    Assert.True(closing.AsyncWaitHandle.WaitOne(20000), "the window does not respond");
                 }
                 Thread.Sleep(10);
             }
@@ -131,7 +132,7 @@ namespace Tests.DeviceUpdater
         {
             if (_thread.IsAlive && MainController.MainForm != null)
             {
-                MainController.MainForm.Invoke(new MethodInvoker(MainController.MainForm.Close));
+                MainController.MainForm.BeginInvoke(new MethodInvoker(MainController.MainForm.Close));
                 _thread.Join(20000);
             }
         }

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml;
@@ -86,11 +87,18 @@ namespace Tests.DeviceUpdater
                 app.Connect();
                 Assert.Equal(ValidationResult.Valid, Check(v => v.ValidateFirmware, "ID-1_GO_Firmware_10004.13.bin"));
                 Assert.False(app.Device.SupportsFirmwareStreamUpdate);
+                // As the window's handler does: every action is disabled while the update runs.
+                var setFirmware = (Button)app.Field("btnDeviceSetFw");
+                typeof(Main).GetField("_updateInProgress", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(MainController.MainForm, true);
+                MainController.MainForm.Invoke(new MethodInvoker(MainController.MainForm.UpdateGui));
+                Assert.False(setFirmware.Enabled);
 
                 Assert.True(app.Update(h => app.Controller.FirmwareUpdateFinished += h, () => app.Controller.SetFirmware(Data)).Successful);
                 Assert.Equal("Firmware update successful", app.Status);
                 Assert.Contains("Firmware updated", app.Dialogs);
                 Assert.Equal(1, new DDADevice("ID1\\0001").BootCount);
+                // Once it has ended, the actions are enabled again.
+                app.Wait(() => setFirmware.Enabled);
             }
         }
 
@@ -204,6 +212,7 @@ namespace Tests.DeviceUpdater
                 File.WriteAllText(Path.Combine(app.Devices, "font.pgm"), "P2\n1 1\n255\n0\n");
                 Assert.True(app.Controller.SetFont(Path.Combine(app.Devices, "font.pgm")));
                 Assert.False(app.Controller.StoreDisplayImage(Path.Combine(app.Devices, "font.pgm"), 0, 0));
+                Assert.False(app.Controller.SetFont(image));
             }
         }
 

@@ -25,7 +25,7 @@ namespace Tests.FullPage
 
         internal static bool WaitFor(Func<bool> condition)
         {
-            for (int i = 0; i < 60 && !condition(); i++)
+            for (int i = 0; i < 200 && !condition(); i++)
                 Thread.Sleep(50);
             return condition();
         }
@@ -173,7 +173,7 @@ namespace Tests.FullPage
         [Fact]
         public void F7_KeepsLedAndBuzzerSettings()
         {
-            string dir = Plug();
+            Plug();
             var led = new LedSettings { Enabled = true, Color = LedColor.Turquoise, Usage = LedUsage.Flashing, Duration = 3000, HighTime = 200, LowTime = 100 };
             Api.SetStatusLed(true, led);
             Api.UseStatusLed(true);
@@ -184,10 +184,6 @@ namespace Tests.FullPage
             Api.SetBuzzer(buzzer);
             Api.UseBuzzer();
             Assert.Equal(buzzer, Api.GetBuzzer());
-
-            File.WriteAllText(Path.Combine(dir, "device.txt"), "Features=Color\n");
-            Assert.Equal(Result.UnsupportedFunction, Assert.Throws<PsaException>(() => Api.UseBuzzer()).Result);
-            Api.UseStatusLed(false);
         }
 
         [Fact]

@@ -443,7 +443,8 @@ namespace DeviceUpdater.Controller
         }
 
         /// <summary>
-        /// Re-raises the device's update events; each Finished event is logged and also ends a
+        /// Re-raises the device's update events; each Finished event is logged, enables the
+        /// window's actions again (its handlers have cleared the in-progress flag) and also ends a
         /// running package step.
         /// </summary>
         private void Relay(CalrefenDevice device)
@@ -466,6 +467,7 @@ namespace DeviceUpdater.Controller
             {
                 _log.Info(what + (e.Successful ? " successful" : " failed"));
                 handlers()?.Invoke(s, e);
+                MainForm?.UIThread(MainForm.UpdateGui);
                 _stepFinished?.Invoke(s, e);
             };
         }

@@ -10,9 +10,7 @@ namespace DeviceUpdater.License
         INVALID_HANDLE = 1,
         INVALID_ARGUMENT = 2,
         UNKNOWN_PROPERTY = 3,
-        BUFFER_TOO_SMALL = 4,
-        PARSE_ERROR = 5,
-        NOT_SUPPORTED = 6
+        BUFFER_TOO_SMALL = 4
     }
 
     /// <summary>

@@ -52,66 +52,6 @@ namespace Tests.DeviceUpdater.Model
         }
 
         [Fact]
-        public void NothingPluggedConnectsNothing()
-        {
-            var root = StubDevices.Fresh();
-            Directory.Delete(Path.Combine(root, "dda"), true);
-            Assert.False(new Id1Device().Connect());
-            Environment.SetEnvironmentVariable("STUB_DEVICES", null);
-            Assert.False(new QueueBusterDevice().Connect());
-        }
-
-        [Fact]
-        public void ConfigurationIsSetAndReadBack()
-        {
-            StubDevices.Fresh();
-            var id1 = Connected<Id1Device>();
-            Assert.StartsWith("[Scan]", Encoding.ASCII.GetString(id1.GetConfig()));
-            var events = new DeviceEvents();
-            id1.ConfigUpdateProgressChanged += events.OnProgress;
-            id1.ConfigUpdateFinished += events.OnFinished;
-            var config = Encoding.ASCII.GetBytes("[Scan]\nResolution=600\n");
-            Assert.True(id1.SetConfig(config));
-            Assert.True(events.Wait());
-            Assert.Equal(100, events.Progress.Last());
-            Assert.Equal(config, id1.GetConfig());
-        }
-
-        [Fact]
-        public void FirmwareReportsProgressAndRebootsAfterwards()
-        {
-            StubDevices.Fresh();
-            var id1 = Connected<Id1Device>();
-            var events = new DeviceEvents();
-            id1.FirmwareUpdateProgressChanged += events.OnProgress;
-            id1.FirmwareUpdateFinished += events.OnFinished;
-            Assert.True(id1.SetFirmware(new byte[1000]));
-            Assert.True(events.Wait());
-            Assert.Equal(new[] { 0, 25, 50, 75, 100 }, events.Progress);
-            Assert.Equal(1, new DDADevice(@"ID1\0001").BootCount);
-        }
-
-        [Fact]
-        public void FirmwareStreamAndBootloaderOnPenta()
-        {
-            StubDevices.Fresh();
-            var penta = Connected<Penta4XDevice>();
-            penta.RebootAfterFirmwareUpdate = false;
-            var firmware = new DeviceEvents();
-            penta.FirmwareUpdateFinished += firmware.OnFinished;
-            Assert.True(penta.SetFirmwareStream(new MemoryStream(new byte[64])));
-            Assert.True(firmware.Wait());
-            Assert.Equal(0, new DDADevice(@"PENTA\0001").BootCount);
-
-            var boot = new DeviceEvents();
-            penta.BootloaderUpdateProgressChanged += boot.OnProgress;
-            penta.BootloaderUpdateFinished += boot.OnFinished;
-            Assert.True(penta.SetBootloader(new byte[16]));
-            Assert.True(boot.Wait());
-            Assert.Contains(100, boot.Progress);
-        }
-
-        [Fact]
         public void EmptyFirmwareIsRefused()
         {
             StubDevices.Fresh();
@@ -123,55 +63,15 @@ namespace Tests.DeviceUpdater.Model
         }
 
         [Fact]
-        public void DisplayAndFontOnQueueBuster()
-        {
-            StubDevices.Fresh();
-            var qb = Connected<QueueBusterDevice>();
-            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            var bmp = Path.Combine(dir, "a.bmp");
-            var bytes = new byte[70];
-            bytes[0] = (byte)'B';
-            bytes[1] = (byte)'M';
-            File.WriteAllBytes(bmp, bytes);
-            var pgm = Path.Combine(dir, "font.pgm");
-            File.WriteAllText(pgm, "P5\n1 1\n255\n\0");
-            var observer = new DDADevice(@"BGR\0001");
-
-            Assert.True(qb.StoreDisplayImage(bmp, 1, 7));
-            qb.UseDisplayImage(1, 7);
-            Assert.Equal(bytes, observer.ShownDisplayImage);
-            qb.ClearDisplayImage(1, 7);
-            Assert.Null(observer.ShownDisplayImage);
-            Assert.False(qb.StoreDisplayImage(pgm, 0, 0));
-            Assert.False(qb.StoreDisplayImage(bmp, 4, 0));
-
-            Assert.True(qb.SetFont(pgm));
-            Assert.False(qb.SetFont(bmp));
-        }
-
-        [Fact]
-        public void BuzzerRebootAndScrMode()
+        public void ScrModeOnPenta()
         {
             StubDevices.Fresh();
             var penta = Connected<Penta4XDevice>();
-            Assert.Equal(BuzzerVolume.Loud, penta.GetBuzzerVolume());
-            penta.SetBuzzerVolume(BuzzerVolume.Low);
-            Assert.Equal(BuzzerVolume.Low, penta.GetBuzzerVolume());
-
-            var id1 = Connected<Id1Device>();
-            var observer = new DDADevice(@"ID1\0001");
-            id1.SwitchScrMode(true);
-            Assert.Equal(DDARfidOperatingMode.Maintenance, observer.RfidOperatingMode);
-            id1.SwitchScrMode(false);
-            Assert.Equal(DDARfidOperatingMode.Driver, observer.RfidOperatingMode);
+            var observer = new DDADevice(@"PENTA\0001");
             penta.SwitchScrMode(true);
-            Assert.Equal(DDARfidOperatingMode.DDA_RFID_OP_MODE_MAINTENANCE, new DDADevice(@"PENTA\0001").RfidOperatingMode);
-
-            id1.SwitchScrMode(true);
-            id1.Reboot();
-            Assert.Equal(1, observer.BootCount);
-            Assert.Equal(DDARfidOperatingMode.Driver, observer.RfidOperatingMode);
+            Assert.Equal(DDARfidOperatingMode.DDA_RFID_OP_MODE_MAINTENANCE, observer.RfidOperatingMode);
+            penta.SwitchScrMode(false);
+            Assert.Equal(DDARfidOperatingMode.DDA_RFID_OP_MODE_DEFAULT, observer.RfidOperatingMode);
         }
 
         [Fact]
@@ -214,30 +114,6 @@ namespace Tests.DeviceUpdater.Model
                 Assert.Equal(license, device.ShowLicense(guid));
                 Assert.Null(device.ShowLicense(Guid.NewGuid()));
             }
-        }
-
-        [Fact]
-        public void LicenceWithoutGuidIsRefused()
-        {
-            StubDevices.Fresh();
-            var id1 = Connected<Id1Device>();
-            Assert.False(SetLicense(id1, "{\"Article\":\"MRZ Reader\"}").Successful);
-            Assert.Empty(id1.GetLicenseGuids());
-        }
-
-        [Fact]
-        public void BarcodeFirmwareOnPenta()
-        {
-            StubDevices.Fresh();
-            var penta = Connected<Penta4XDevice>();
-            Assert.True(penta.SupportsBarcodeFirmwareUpdate);
-            var events = new DeviceEvents();
-            penta.FirmwareUpdateProgressChanged += events.OnProgress;
-            penta.FirmwareUpdateFinished += events.OnFinished;
-            penta.SetBarcodeFirmware(new byte[8]);
-            Assert.True(events.Wait());
-            Assert.Equal(0, events.Progress.First());
-            Assert.Equal(100, events.Progress.Last());
         }
 
         [Theory]

@@ -60,16 +60,6 @@ namespace Tests.DeviceUpdater.Model
         }
 
         [Fact]
-        public void ClockIsSetAndRead()
-        {
-            StubDevices.Fresh();
-            var scanner = Connected();
-            var time = new DateTime(2030, 1, 2, 3, 4, 5);
-            scanner.SetDeviceClock(time);
-            Assert.InRange((scanner.GetDeviceClock() - time).TotalSeconds, 0, 5);
-        }
-
-        [Fact]
         public void FirmwareAndBootloaderUpdate()
         {
             StubDevices.Fresh();

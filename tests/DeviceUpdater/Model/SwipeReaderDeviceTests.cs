@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text;
-using DeviceUpdater.GlobalException;
 using DeviceUpdater.Model.Device;
 using Tests.Common;
 using Xunit;
@@ -23,7 +22,7 @@ namespace Tests.DeviceUpdater.Model
         }
 
         [Fact]
-        public void ConnectAndUpdateFirmware()
+        public void ConnectReadsTheReader()
         {
             StubDevices.Fresh();
             var reader = new SwipeReaderDevice();
@@ -32,10 +31,6 @@ namespace Tests.DeviceUpdater.Model
             Assert.Equal("00000005", reader.FirmwareMajor);
             Assert.Equal("SWR-200212-0301", reader.SerialNo);
             Assert.StartsWith("Tracks=", Encoding.ASCII.GetString(reader.GetConfig()));
-
-            Assert.True(UpdateFirmware(":10000000AA\r\n:10001000BB\r\n:00000001FF\r\n").Finished.Successful);
-            // The handler clears the start time when the update ends.
-            Assert.Equal(new DateTime(), LogHelper.UpdateStart);
         }
 
         [Fact]

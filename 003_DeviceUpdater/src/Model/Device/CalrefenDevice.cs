@@ -76,7 +76,6 @@ namespace DeviceUpdater.Model.Device
         #region information
         public bool Connected { get { return _connected; } }
         public CalrefenDeviceTypes DeviceType { get { return _deviceType; } }
-        public string[] DeviceTypeNames { get { return _deviceTypeNames; } }
         public int Vid { get { return _vid; } }
         public int Pid { get { return _pid; } }
 
@@ -119,15 +118,6 @@ namespace DeviceUpdater.Model.Device
         public bool HasSerialNumber { get { return _hasSerialNumber; } }
         public bool HasRfidReader { get { return _hasRfidReader; } }
         public bool CanValidateConfigurationFile { get { return _canValidateConfigurationFile; } }
-
-        /// <summary>
-        /// Whether the device restarts by itself after a firmware update; read when the update runs.
-        /// </summary>
-        public bool RebootAfterFirmwareUpdate
-        {
-            get { return _rebootAfterFirmwareUpdate; }
-            set { _rebootAfterFirmwareUpdate = value; }
-        }
         #endregion
 
         #region connection

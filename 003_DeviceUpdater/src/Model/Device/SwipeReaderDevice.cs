@@ -90,7 +90,6 @@ namespace DeviceUpdater.Model.Device
     {
       var handler = new SwipeReaderUpdateInfoHandler();
       handler.FirmwareUpdateFinished += (s, e) => NotifyFirmwareUpdateFinished(e);
-      handler.FirmwareUpdateProgressChanged += (s, e) => NotifyFirmwareUpdateProgressChanged(e);
       LogHelper.UpdateStart = DateTime.Now;
       new Thread(() =>
       {

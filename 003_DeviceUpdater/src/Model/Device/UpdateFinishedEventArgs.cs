@@ -9,7 +9,7 @@ namespace DeviceUpdater.Model.Device
     {
         public bool Successful { get; private set; }
 
-        public string StatusText { get; set; }
+        public string StatusText { get; private set; }
 
         public UpdateFinishedEventArgs(bool successful, string statusText = "")
         {
