@@ -63,7 +63,7 @@ namespace Tests.DeviceUpdater
             _thread.Start();
             if (args.Length == 0)
             {
-                Wait(() => MainController.MainForm != null && MainController.MainForm.Visible);
+                Wait(() => MainController.MainForm != null && MainController.MainForm.Visible && MainController.MainForm.IsHandleCreated);
             }
         }
 
