@@ -684,14 +684,19 @@ int Dev_GeometryFlashToMemory(void *h, int fmt)
 
 /* ---------- sensor calibration ---------- */
 
+static void sens_set(sensor *dst, const sensor *src)
+{
+    free(dst->data);
+    *dst = *src;
+    dst->data = malloc(src->len + 1);
+    memcpy(dst->data, src->data ? src->data : "", src->len);
+}
+
 int Dev_SensorMemoryToFlash(void *h)
 {
     dev *d = get(h);
     if (!d) return 0;
-    free(d->sens_flash.data);
-    d->sens_flash = d->sens_mem;
-    d->sens_flash.data = malloc(d->sens_mem.len + 1);
-    memcpy(d->sens_flash.data, d->sens_mem.data ? d->sens_mem.data : "", d->sens_mem.len);
+    sens_set(&d->sens_flash, &d->sens_mem);
     return 1;
 }
 
@@ -699,10 +704,7 @@ int Dev_SensorFlashToMemory(void *h)
 {
     dev *d = get(h);
     if (!d) return 0;
-    free(d->sens_mem.data);
-    d->sens_mem = d->sens_flash;
-    d->sens_mem.data = malloc(d->sens_flash.len + 1);
-    memcpy(d->sens_mem.data, d->sens_flash.data ? d->sens_flash.data : "", d->sens_flash.len);
+    sens_set(&d->sens_mem, &d->sens_flash);
     return 1;
 }
 
