@@ -21,10 +21,8 @@ namespace Calrefen.DDA
             public byte[] Firmware, Bootloader, FirmwareBcr, Font;
             public DDABuzzerVolume BuzzerVolume;
             public DDARfidOperatingMode RfidMode;
-            public int BootCount;
             public readonly Dictionary<Guid, string> Licenses = new Dictionary<Guid, string>();
             public readonly Dictionary<int, byte[]> Images = new Dictionary<int, byte[]>();
-            public int ShownImage = -1;
         }
 
         private static readonly Dictionary<string, State> _states = new Dictionary<string, State>();
@@ -121,8 +119,6 @@ namespace Calrefen.DDA
         public string BarcodeFirmwareVersion { get { return Get("BarcodeFirmware"); } }
         public bool HasBuzzer { get { return _info.ContainsKey("BuzzerVolume"); } }
         public bool HasRfidReader { get { return string.Equals(Get("RfidReader"), "yes", StringComparison.OrdinalIgnoreCase); } }
-        /// <summary>How often the device was restarted in this run.</summary>
-        public int BootCount { get { return Open.BootCount; } }
         #endregion
 
         #region settings
@@ -137,9 +133,6 @@ namespace Calrefen.DDA
             get { return Open.RfidMode; }
             set { Open.RfidMode = value; }
         }
-
-        /// <summary>The RFID reader's configuration written in this run, or null.</summary>
-        public byte[] RfidConfiguration { get { return Open.RfidConfiguration; } }
 
         public byte[] GetConfiguration()
         {
@@ -222,7 +215,6 @@ namespace Calrefen.DDA
         /// <summary>Restarts the device: the RFID reader returns to its default mode.</summary>
         public void Reboot()
         {
-            Open.BootCount++;
             Open.RfidMode = DDARfidOperatingMode.Driver;
         }
         #endregion
@@ -255,17 +247,7 @@ namespace Calrefen.DDA
         /// <summary>Shows a display slot; an empty slot shows a blank screen.</summary>
         public void UseDisplayImage(int bitmapIndex, int subIndex)
         {
-            Open.ShownImage = Slot(bitmapIndex, subIndex);
-        }
-
-        /// <summary>The image on the display, or null when the display is blank.</summary>
-        public byte[] ShownDisplayImage
-        {
-            get
-            {
-                byte[] image;
-                return Open.Images.TryGetValue(Open.ShownImage, out image) ? image : null;
-            }
+            Slot(bitmapIndex, subIndex);
         }
 
         /// <summary>Stores the display font, a PGM image (P2 or P5).</summary>

@@ -14,8 +14,6 @@ namespace Calrefen.SwipeReaderDevAPI
     public class SwipeReader
     {
         private static readonly Dictionary<string, byte[]> _configs = new Dictionary<string, byte[]>();
-        private static readonly Dictionary<string, string> _firmwares = new Dictionary<string, string>();
-
         private string _folder;
         private Dictionary<string, string> _info;
 
@@ -105,10 +103,6 @@ namespace Calrefen.SwipeReaderDevAPI
             {
                 int last = i == lines.Length ? 1 : 0;
                 handler.OnEvent(i, lines.Length, last, last, null);
-            }
-            lock (_firmwares)
-            {
-                _firmwares[_folder] = firmware;
             }
             return 0;
         }

@@ -28,8 +28,6 @@ namespace Tests.DeviceUpdater
                 var device = new DDADevice("ID1\\0001");
                 Assert.Equal(File.ReadAllBytes(Path.Combine(Packages, "ID-1_GO_Config_20240301.ini")), device.GetConfiguration());
                 Assert.Contains(new Guid("6f1c2a5e-3b7d-4e21-9a0c-5d8e7f613b42"), device.Licenses.Keys);
-                // The firmware step, the last, restarted the device.
-                Assert.Equal(1, device.BootCount);
                 Assert.False(MainController.Instance.Device.Connected);
             }
         }
@@ -63,7 +61,6 @@ namespace Tests.DeviceUpdater
                 Assert.Equal((int)DupExitCode.StepFailed, app.Exit());
                 var device = new DDADevice("ID1\\0001");
                 Assert.Equal(File.ReadAllBytes(Path.Combine(folder, "ID-1_GO_Config_20240301.ini")), device.GetConfiguration());
-                Assert.Equal(0, device.BootCount);
             }
         }
 

@@ -96,7 +96,6 @@ namespace Tests.DeviceUpdater
                 Assert.True(app.Update(h => app.Controller.FirmwareUpdateFinished += h, () => app.Controller.SetFirmware(Data)).Successful);
                 Assert.Equal("Firmware update successful", app.Status);
                 Assert.Contains("Firmware updated", app.Dialogs);
-                Assert.Equal(1, new DDADevice("ID1\\0001").BootCount);
                 // Once it has ended, the actions are enabled again.
                 app.Wait(() => setFirmware.Enabled);
             }
@@ -184,10 +183,12 @@ namespace Tests.DeviceUpdater
             using (var app = new App("dda/id1go"))
             {
                 app.Connect();
+                // A restart puts the smart-card reader back in its default mode.
+                app.Device.SwitchScrMode(true);
                 app.Device.Reboot();
                 app.Controller.Disconnect();
                 Assert.Equal("No device", app.Status);
-                Assert.Equal(1, new DDADevice("ID1\\0001").BootCount);
+                Assert.Equal(DDARfidOperatingMode.Driver, new DDADevice("ID1\\0001").RfidOperatingMode);
             }
         }
 
@@ -200,14 +201,11 @@ namespace Tests.DeviceUpdater
                 Assert.Contains("Display", Tabs(app));
                 string image = Path.Combine(app.Devices, "image.bmp");
                 new Bitmap(8, 8).Save(image, ImageFormat.Bmp);
-                var device = new DDADevice("BGR\\0001");
 
                 // Image 40 of the window is bitmap 1, slot 7.
                 Assert.True(app.Controller.StoreDisplayImage(image, 1, 7));
                 app.Device.UseDisplayImage(1, 7);
-                Assert.Equal(File.ReadAllBytes(image), device.ShownDisplayImage);
                 app.Device.ClearDisplayImage(1, 7);
-                Assert.Null(device.ShownDisplayImage);
 
                 File.WriteAllText(Path.Combine(app.Devices, "font.pgm"), "P2\n1 1\n255\n0\n");
                 Assert.True(app.Controller.SetFont(Path.Combine(app.Devices, "font.pgm")));

@@ -131,7 +131,7 @@ namespace Tests.FullPage
             Plug();
             var time = new DateTime(2027, 6, 30, 23, 59, 58);
             Api.SetRealTimeClock(time);
-            Assert.True((Api.GetRealTimeClock() - time).TotalSeconds < 2);
+            Assert.InRange(Api.GetRealTimeClock(), time, time.AddSeconds(2));
         }
 
         [Fact]

@@ -143,7 +143,10 @@ namespace DeviceUpdater.Controller
         {
             Device?.Disconnect();
             _log.Info("Device disconnected");
-            DeviceConnectionChanged?.Invoke(this, new DeviceConnectionEventArgs(false));
+            if (DeviceConnectionChanged != null)
+            {
+                DeviceConnectionChanged(this, new DeviceConnectionEventArgs(false));
+            }
         }
 
         /// <summary>
@@ -237,7 +240,10 @@ namespace DeviceUpdater.Controller
                 DupExitCode = RunPackage(path, out string statusText);
                 _log.Info("Device update package " + path + ": " + DupExitCode + " " + statusText);
                 DeviceUpdatePackageHandlingProgress = false;
-                UpdatePackageFinished?.Invoke(this, new UpdateFinishedEventArgs(DupExitCode == DupExitCode.Success, statusText));
+                if (UpdatePackageFinished != null)
+                {
+                    UpdatePackageFinished(this, new UpdateFinishedEventArgs(DupExitCode == DupExitCode.Success, statusText));
+                }
                 if (CallMode == CallMode.Dup)
                 {
                     CloseMainForm();
@@ -437,7 +443,10 @@ namespace DeviceUpdater.Controller
                 }
 
                 _log.Info(connected ? "Device connected: " + Device.DeviceType + " " + HexId(Device.Vid) + "/" + HexId(Device.Pid) : "No device found");
-                DeviceConnectionChanged?.Invoke(this, new DeviceConnectionEventArgs(connected));
+                if (DeviceConnectionChanged != null)
+                {
+                    DeviceConnectionChanged(this, new DeviceConnectionEventArgs(connected));
+                }
                 return connected;
             }
         }
@@ -454,11 +463,11 @@ namespace DeviceUpdater.Controller
             device.BootloaderUpdateFinished += Finished("Bootloader update", () => BootloaderUpdateFinished);
             device.RfidConfigUpdateFinished += Finished("RFID config update", () => RfidConfigUpdateFinished);
             device.LicenseSetFinished += Finished("License set", () => LicenseSetFinished);
-            device.ConfigUpdateProgressChanged += (s, e) => ConfigUpdateProgressChanged?.Invoke(s, e);
-            device.FirmwareUpdateProgressChanged += (s, e) => FirmwareUpdateProgressChanged?.Invoke(s, e);
-            device.BootloaderUpdateProgressChanged += (s, e) => BootloaderUpdateProgressChanged?.Invoke(s, e);
-            device.RfidConfigUpdateProgressChanged += (s, e) => RfidConfigUpdateProgressChanged?.Invoke(s, e);
-            device.LicenseSetProgressChanged += (s, e) => LicenseSetProgressChanged?.Invoke(s, e);
+            device.ConfigUpdateProgressChanged += Progress(() => ConfigUpdateProgressChanged);
+            device.FirmwareUpdateProgressChanged += Progress(() => FirmwareUpdateProgressChanged);
+            device.BootloaderUpdateProgressChanged += Progress(() => BootloaderUpdateProgressChanged);
+            device.RfidConfigUpdateProgressChanged += Progress(() => RfidConfigUpdateProgressChanged);
+            device.LicenseSetProgressChanged += Progress(() => LicenseSetProgressChanged);
         }
 
         private EventHandler<UpdateFinishedEventArgs> Finished(string what, Func<EventHandler<UpdateFinishedEventArgs>> handlers)
@@ -466,9 +475,25 @@ namespace DeviceUpdater.Controller
             return (s, e) =>
             {
                 _log.Info(what + (e.Successful ? " successful" : " failed"));
-                handlers()?.Invoke(s, e);
+                var handler = handlers();
+                if (handler != null)
+                {
+                    handler(s, e);
+                }
                 MainForm?.UIThread(MainForm.UpdateGui);
                 _stepFinished?.Invoke(s, e);
+            };
+        }
+
+        private static EventHandler<UpdateProgressChangedEventArgs> Progress(Func<EventHandler<UpdateProgressChangedEventArgs>> handlers)
+        {
+            return (s, e) =>
+            {
+                var handler = handlers();
+                if (handler != null)
+                {
+                    handler(s, e);
+                }
             };
         }
 

@@ -1,6 +1,7 @@
 // Stand-in for the inner SolreRel SDK's barcode reader: ZXing.Net decodes the image, AAMVA payloads give the fields.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using SolreRel.SDK.Devices;
 using SolreRel.SDK.OCR;
 using ZXing;
@@ -43,9 +44,12 @@ namespace SolreRel.SDK.Barcode
             return result?.Text;
         }
 
+        /// <summary>Bytes that are not an image hold no barcode.</summary>
         static string Decode(byte[] image, out EBarcodeType type)
         {
-            IntPtr pix = Lept.Read(image);
+            IntPtr pix;
+            try { pix = Lept.Read(image); }
+            catch (InvalidDataException) { type = 0; return null; }
             try { return Decode(pix, out type); }
             finally { Lept.pixDestroy(ref pix); }
         }

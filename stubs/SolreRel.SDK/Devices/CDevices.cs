@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using SolreRel.SDK.Activation;
+using SolreRel.SDK.OCR;
 
 namespace SolreRel.SDK.Devices
 {
@@ -268,10 +269,24 @@ namespace SolreRel.SDK.Devices
         {
             string file = Path.Combine(DocumentFolder, side + new[] { "", "_ir", "_uv" }[light] + ".png");
             if (!File.Exists(file)) return null;
-            var img = Raster.FromPng(File.ReadAllBytes(file));
-            if (crop) img = img.Crop();
-            img = img.Scale((int)mDpi / 300);
-            return fmt == "bmp" ? img.ToBmp() : img.ToPng();
+            IntPtr pix = Lept.Read(file), img = Lept.pixConvertTo32(pix);
+            Lept.pixDestroy(ref pix);
+            if (crop)
+            {
+                pix = Lept.Crop(img);
+                Lept.pixDestroy(ref img);
+                img = pix;
+            }
+            int factor = (int)mDpi / 300;
+            if (factor > 1)
+            {
+                pix = Lept.pixScaleBySampling(img, factor, factor);
+                Lept.pixDestroy(ref img);
+                img = pix;
+            }
+            Lept.pixSetSpp(img, 3);
+            try { return Lept.Encode(img, fmt == "bmp" ? "bmp" : "png"); }
+            finally { Lept.pixDestroy(ref img); }
         }
 
         private static void Keep(ref SScanResults r, string side, int light, byte[] img)

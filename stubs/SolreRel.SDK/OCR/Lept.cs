@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 
 namespace SolreRel.SDK.OCR
 {
-    /// <summary>Reads, converts, rotates, fills and encodes images with leptonica.</summary>
+    /// <summary>Reads, converts, crops, rotates, fills and encodes images with leptonica.</summary>
     internal static class Lept
     {
         const string L = "liblept.so.5";
@@ -18,6 +18,9 @@ namespace SolreRel.SDK.OCR
         [DllImport(L)] public static extern IntPtr pixConvertTo32(IntPtr pix);
         [DllImport(L)] public static extern IntPtr pixClone(IntPtr pix);
         [DllImport(L)] public static extern IntPtr pixScale(IntPtr pix, float sx, float sy);
+        [DllImport(L)] public static extern IntPtr pixScaleBySampling(IntPtr pix, float sx, float sy);
+        [DllImport(L)] static extern IntPtr pixClipRectangle(IntPtr pix, IntPtr box, IntPtr boxc);
+        [DllImport(L)] public static extern int pixSetSpp(IntPtr pix, int spp);
         [DllImport(L)] public static extern IntPtr pixConvertTo1(IntPtr pix, int threshold);
         [DllImport(L)] public static extern int pixFindSkew(IntPtr pix1, out float angle, out float conf);
         [DllImport(L)] public static extern IntPtr pixRotate(IntPtr pix, float angle, int type, int incolor, int w, int h);
@@ -88,6 +91,26 @@ namespace SolreRel.SDK.OCR
             }
             pixDestroy(ref g);
             return lum;
+        }
+
+        /// <summary>A copy of a 32-bit image cut to the box of pixels that differ from the glass (the corner pixel).</summary>
+        public static IntPtr Crop(IntPtr pix32)
+        {
+            pixGetDimensions(pix32, out int w, out int h, out _);
+            int wpl = pixGetWpl(pix32), x0 = w, y0 = h, x1 = -1, y1 = -1;
+            var data = new int[wpl * h];
+            Marshal.Copy(pixGetData(pix32), data, 0, data.Length);
+            for (int y = 0; y < h; y++)
+                for (int x = 0; x < w; x++)
+                    for (int k = 8; k < 32; k += 8)
+                        if (Math.Abs((data[y * wpl + x] >> k & 255) - (data[0] >> k & 255)) > 40)
+                        {
+                            x0 = Math.Min(x0, x); x1 = Math.Max(x1, x); y0 = Math.Min(y0, y); y1 = Math.Max(y1, y);
+                        }
+            if (x1 < 0) return pixClone(pix32);
+            IntPtr box = boxCreate(x0, y0, x1 - x0 + 1, y1 - y0 + 1), cut = pixClipRectangle(pix32, box, IntPtr.Zero);
+            boxDestroy(ref box);
+            return cut;
         }
 
         /// <summary>Fills a rectangle of a 32-bit image with an RGB colour.</summary>

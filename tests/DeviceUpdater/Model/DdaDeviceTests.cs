@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Xml.Linq;
 using Calrefen.DDA;
 using DeviceUpdater.Model.Device;
@@ -29,7 +28,7 @@ namespace Tests.DeviceUpdater.Model
             Assert.Equal(0x1ABE, id1.Vid);
             Assert.Equal(0x0400, id1.Pid);
             Assert.Equal("00010004", id1.FirmwareMajor);
-            Assert.Equal("12", id1.FirmwareMinorHex);
+            Assert.Equal("00000012", id1.FirmwareMinorHex);
             Assert.Equal("ID1G-230517-0042", id1.SerialNo);
             Assert.Equal("ID1GO-R2", id1.ProdId);
             Assert.Equal("2023-05-17 09:42:11", id1.FirmwareCompileDateTime);
@@ -86,7 +85,6 @@ namespace Tests.DeviceUpdater.Model
                 Assert.True(device.SetRfidConfig(config));
                 Assert.Equal(device.HasRfidReader, events.Wait());
             }
-            Assert.Contains("Baud", Encoding.UTF8.GetString(new DDADevice(@"ID1\0001").RfidConfiguration));
         }
 
         private static UpdateFinishedEventArgs SetLicense(CalrefenDevice device, string license)

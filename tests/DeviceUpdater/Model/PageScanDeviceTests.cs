@@ -39,7 +39,7 @@ namespace Tests.DeviceUpdater.Model
             Assert.Equal(0x7A11, scanner.Vid);
             Assert.Equal(0x0042, scanner.Pid);
             Assert.Equal("00000004", scanner.FirmwareMajor);
-            Assert.Equal("2", scanner.FirmwareMinorHex);
+            Assert.Equal("00000002", scanner.FirmwareMinorHex);
             Assert.Equal("Nov 20 2026 09:30:00", scanner.FirmwareCompileDateTime);
             Assert.Equal("PS26-000123", scanner.SerialNo);
             Assert.Equal("20261120", scanner.ProdId);

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Threading;
 using System.Xml.Linq;
+using log4net;
 
 namespace DeviceUpdater.Model.Device
 {
@@ -12,6 +14,8 @@ namespace DeviceUpdater.Model.Device
     /// </summary>
     public abstract class CalrefenDevice
     {
+        private static readonly ILog _log = LogManager.GetLogger(typeof(CalrefenDevice));
+
         #region fields
         protected bool _connected;
         protected CalrefenDeviceTypes _deviceType;
@@ -63,14 +67,69 @@ namespace DeviceUpdater.Model.Device
         public abstract event EventHandler<UpdateFinishedEventArgs> LicenseSetFinished;
         public abstract event EventHandler<UpdateProgressChangedEventArgs> LicenseSetProgressChanged;
 
-        protected void NotifyConfigUpdateFinished(UpdateFinishedEventArgs e) { ConfigUpdateFinished?.Invoke(this, e); }
-        protected void NotifyConfigUpdateProgressChanged(UpdateProgressChangedEventArgs e) { ConfigUpdateProgressChanged?.Invoke(this, e); }
-        protected void NotifyFirmwareUpdateFinished(UpdateFinishedEventArgs e) { FirmwareUpdateFinished?.Invoke(this, e); }
-        protected void NotifyFirmwareUpdateProgressChanged(UpdateProgressChangedEventArgs e) { FirmwareUpdateProgressChanged?.Invoke(this, e); }
-        protected void NotifyBootloaderUpdateFinished(UpdateFinishedEventArgs e) { BootloaderUpdateFinished?.Invoke(this, e); }
-        protected void NotifyBootloaderUpdateProgressChanged(UpdateProgressChangedEventArgs e) { BootloaderUpdateProgressChanged?.Invoke(this, e); }
-        protected void NotifyRfidConfigUpdateFinished(UpdateFinishedEventArgs e) { RfidConfigUpdateFinished?.Invoke(this, e); }
-        protected void NotifyRfidConfigUpdateProgressChanged(UpdateProgressChangedEventArgs e) { RfidConfigUpdateProgressChanged?.Invoke(this, e); }
+        protected void NotifyConfigUpdateFinished(UpdateFinishedEventArgs e)
+        {
+            if (ConfigUpdateFinished != null)
+            {
+                ConfigUpdateFinished(this, e);
+            }
+        }
+
+        protected void NotifyConfigUpdateProgressChanged(UpdateProgressChangedEventArgs e)
+        {
+            if (ConfigUpdateProgressChanged != null)
+            {
+                ConfigUpdateProgressChanged(this, e);
+            }
+        }
+
+        protected void NotifyFirmwareUpdateFinished(UpdateFinishedEventArgs e)
+        {
+            if (FirmwareUpdateFinished != null)
+            {
+                FirmwareUpdateFinished(this, e);
+            }
+        }
+
+        protected void NotifyFirmwareUpdateProgressChanged(UpdateProgressChangedEventArgs e)
+        {
+            if (FirmwareUpdateProgressChanged != null)
+            {
+                FirmwareUpdateProgressChanged(this, e);
+            }
+        }
+
+        protected void NotifyBootloaderUpdateFinished(UpdateFinishedEventArgs e)
+        {
+            if (BootloaderUpdateFinished != null)
+            {
+                BootloaderUpdateFinished(this, e);
+            }
+        }
+
+        protected void NotifyBootloaderUpdateProgressChanged(UpdateProgressChangedEventArgs e)
+        {
+            if (BootloaderUpdateProgressChanged != null)
+            {
+                BootloaderUpdateProgressChanged(this, e);
+            }
+        }
+
+        protected void NotifyRfidConfigUpdateFinished(UpdateFinishedEventArgs e)
+        {
+            if (RfidConfigUpdateFinished != null)
+            {
+                RfidConfigUpdateFinished(this, e);
+            }
+        }
+
+        protected void NotifyRfidConfigUpdateProgressChanged(UpdateProgressChangedEventArgs e)
+        {
+            if (RfidConfigUpdateProgressChanged != null)
+            {
+                RfidConfigUpdateProgressChanged(this, e);
+            }
+        }
         #endregion
 
         #region information
@@ -80,13 +139,13 @@ namespace DeviceUpdater.Model.Device
         public int Pid { get { return _pid; } }
 
         /// <summary>
-        /// The firmware version as the device reports it, in hex without leading zeros.
+        /// The firmware version as the device reports it, in eight hex digits.
         /// </summary>
         public string FirmwareMajorHex { get { return _firmwareMajorHex; } }
         public string FirmwareMinorHex { get { return _firmwareMinorHex; } }
 
         /// <summary>
-        /// The firmware version padded to eight hex digits; "00000000" for both means no firmware.
+        /// The firmware version in eight hex digits; "00000000" for both means no firmware.
         /// </summary>
         public string FirmwareMajor { get { return _firmwareMajorHex.PadLeft(8, '0'); } }
         public string FirmwareMinor { get { return _firmwareMinorHex.PadLeft(8, '0'); } }
@@ -152,6 +211,27 @@ namespace DeviceUpdater.Model.Device
         #endregion
 
         #region actions
+        /// <summary>
+        /// Runs the update on a foreground thread; every run ends with one finished event.
+        /// </summary>
+        protected bool StartUpdate(Action update, Action<UpdateFinishedEventArgs> finished)
+        {
+            new Thread(() =>
+            {
+                try
+                {
+                    update();
+                    finished(new UpdateFinishedEventArgs(true));
+                }
+                catch (Exception e)
+                {
+                    _log.Error(e);
+                    finished(new UpdateFinishedEventArgs(false));
+                }
+            }) { Name = "UpdateThread" }.Start();
+            return true;
+        }
+
         public virtual byte[] GetConfig() { throw new NotSupportedException(); }
         public virtual bool SetConfig(byte[] config) { throw new NotSupportedException(); }
         public virtual bool SetFirmware(byte[] firmware) { throw new NotSupportedException(); }

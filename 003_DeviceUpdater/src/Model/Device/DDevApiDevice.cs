@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using System.Threading;
 using System.Xml.Linq;
 using Calrefen.DDA;
 using DeviceUpdater.Utils;
@@ -61,8 +60,8 @@ namespace DeviceUpdater.Model.Device
                 _device = new DDADevice(path);
                 _vid = _device.VendorId;
                 _pid = _device.ProductId;
-                _firmwareMajorHex = _device.FirmwareVersionMajor.ToString("X");
-                _firmwareMinorHex = _device.FirmwareVersionMinor.ToString("X");
+                _firmwareMajorHex = _device.FirmwareVersionMajor.ToString("X8");
+                _firmwareMinorHex = _device.FirmwareVersionMinor.ToString("X8");
                 connected = true;
             }
             if (_log.IsDebugEnabled)
@@ -94,31 +93,6 @@ namespace DeviceUpdater.Model.Device
         }
 
         #region updates
-        /// <summary>
-        /// Writes data on a foreground thread; every run ends with one finished event.
-        /// </summary>
-        private bool StartUpdate(DDADeviceData data, DDAProgressCallback progress, Action<UpdateFinishedEventArgs> finished)
-        {
-            var updateThread = new Thread(() =>
-            {
-                try
-                {
-                    _device.UpdateDeviceData(data, progress);
-                    finished(new UpdateFinishedEventArgs(true));
-                }
-                catch (Exception e)
-                {
-                    _log.Error(e);
-                    finished(new UpdateFinishedEventArgs(false));
-                }
-            })
-            {
-                Name = "UpdateThread"
-            };
-            updateThread.Start();
-            return true;
-        }
-
         protected void OnFirmwareProgress(int progress)
         {
             NotifyFirmwareUpdateProgressChanged(new UpdateProgressChangedEventArgs(progress));
@@ -131,32 +105,32 @@ namespace DeviceUpdater.Model.Device
 
         public override bool SetConfig(byte[] config)
         {
-            return StartUpdate(new DDADeviceData { Configuration = config },
-                p => NotifyConfigUpdateProgressChanged(new UpdateProgressChangedEventArgs(p)), NotifyConfigUpdateFinished);
+            return StartUpdate(() => _device.UpdateDeviceData(new DDADeviceData { Configuration = config },
+                p => NotifyConfigUpdateProgressChanged(new UpdateProgressChangedEventArgs(p))), NotifyConfigUpdateFinished);
         }
 
         public override bool SetFirmware(byte[] firmware)
         {
-            return StartUpdate(new DDADeviceData { Firmware = firmware, Reboot = _rebootAfterFirmwareUpdate },
-                OnFirmwareProgress, NotifyFirmwareUpdateFinished);
+            return StartUpdate(() => _device.UpdateDeviceData(new DDADeviceData { Firmware = firmware, Reboot = _rebootAfterFirmwareUpdate },
+                OnFirmwareProgress), NotifyFirmwareUpdateFinished);
         }
 
         public override bool SetFirmwareStream(Stream firmware)
         {
-            return StartUpdate(new DDADeviceData { FirmwareStream = firmware, Reboot = _rebootAfterFirmwareUpdate },
-                OnFirmwareProgress, NotifyFirmwareUpdateFinished);
+            return StartUpdate(() => _device.UpdateDeviceData(new DDADeviceData { FirmwareStream = firmware, Reboot = _rebootAfterFirmwareUpdate },
+                OnFirmwareProgress), NotifyFirmwareUpdateFinished);
         }
 
         public override bool SetBootloader(byte[] bootloader)
         {
-            return StartUpdate(new DDADeviceData { Bootloader = bootloader, Reboot = true },
-                p => NotifyBootloaderUpdateProgressChanged(new UpdateProgressChangedEventArgs(p)), NotifyBootloaderUpdateFinished);
+            return StartUpdate(() => _device.UpdateDeviceData(new DDADeviceData { Bootloader = bootloader, Reboot = true },
+                p => NotifyBootloaderUpdateProgressChanged(new UpdateProgressChangedEventArgs(p))), NotifyBootloaderUpdateFinished);
         }
 
         public override bool SetRfidConfig(XDocument rfidConfig)
         {
-            return StartUpdate(new DDADeviceData { RfidConfiguration = Encoding.UTF8.GetBytes(rfidConfig.ToString()) },
-                p => NotifyRfidConfigUpdateProgressChanged(new UpdateProgressChangedEventArgs(p)), NotifyRfidConfigUpdateFinished);
+            return StartUpdate(() => _device.UpdateDeviceData(new DDADeviceData { RfidConfiguration = Encoding.UTF8.GetBytes(rfidConfig.ToString()) },
+                p => NotifyRfidConfigUpdateProgressChanged(new UpdateProgressChangedEventArgs(p))), NotifyRfidConfigUpdateFinished);
         }
         #endregion
 

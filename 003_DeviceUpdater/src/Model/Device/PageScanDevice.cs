@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Threading;
 using Calrefen.FullPage;
 using log4net;
 
@@ -44,8 +43,8 @@ namespace DeviceUpdater.Model.Device
             var info = Api.GetDeviceInfo();
             _vid = (ushort)info.Vid;
             _pid = (ushort)info.Pid;
-            _firmwareMajorHex = Api.GetProperty(PropertyKey.DeviceFirmwareVersionMajor, 0u).ToString("X");
-            _firmwareMinorHex = Api.GetProperty(PropertyKey.DeviceFirmwareVersionMinor, 0u).ToString("X");
+            _firmwareMajorHex = Api.GetProperty(PropertyKey.DeviceFirmwareVersionMajor, 0u).ToString("X8");
+            _firmwareMinorHex = Api.GetProperty(PropertyKey.DeviceFirmwareVersionMinor, 0u).ToString("X8");
             return true;
         }
 
@@ -71,26 +70,15 @@ namespace DeviceUpdater.Model.Device
 
         #region updates
         /// <summary>
-        /// Runs the update on a foreground thread; the API reports no progress, so progress is
-        /// indeterminate (-1) until the finished event.
+        /// The API reports no progress, so progress is indeterminate (-1) until the finished event.
         /// </summary>
         private bool StartUpdate(Action update, Action<UpdateProgressChangedEventArgs> progress, Action<UpdateFinishedEventArgs> finished)
         {
-            new Thread(() =>
+            return StartUpdate(() =>
             {
-                try
-                {
-                    progress(new UpdateProgressChangedEventArgs(-1));
-                    update();
-                    finished(new UpdateFinishedEventArgs(true));
-                }
-                catch (Exception e)
-                {
-                    _log.Error(e);
-                    finished(new UpdateFinishedEventArgs(false));
-                }
-            }) { Name = "UpdateThread" }.Start();
-            return true;
+                progress(new UpdateProgressChangedEventArgs(-1));
+                update();
+            }, finished);
         }
 
         public override byte[] GetConfig()
@@ -118,7 +106,19 @@ namespace DeviceUpdater.Model.Device
         #region licences
         public override bool SetLicense(string license)
         {
-            return StartUpdate(() => Api.License.Store(license), e => LicenseSetProgressChanged?.Invoke(this, e), e => LicenseSetFinished?.Invoke(this, e));
+            return StartUpdate(() => Api.License.Store(license), e =>
+            {
+                if (LicenseSetProgressChanged != null)
+                {
+                    LicenseSetProgressChanged(this, e);
+                }
+            }, e =>
+            {
+                if (LicenseSetFinished != null)
+                {
+                    LicenseSetFinished(this, e);
+                }
+            });
         }
 
         public override Guid[] GetLicenseGuids()
