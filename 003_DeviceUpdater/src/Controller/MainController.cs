@@ -463,29 +463,27 @@ namespace DeviceUpdater.Controller
             device.BootloaderUpdateFinished += Finished("Bootloader update", () => BootloaderUpdateFinished);
             device.RfidConfigUpdateFinished += Finished("RFID config update", () => RfidConfigUpdateFinished);
             device.LicenseSetFinished += Finished("License set", () => LicenseSetFinished);
-            device.ConfigUpdateProgressChanged += Progress(() => ConfigUpdateProgressChanged);
-            device.FirmwareUpdateProgressChanged += Progress(() => FirmwareUpdateProgressChanged);
-            device.BootloaderUpdateProgressChanged += Progress(() => BootloaderUpdateProgressChanged);
-            device.RfidConfigUpdateProgressChanged += Progress(() => RfidConfigUpdateProgressChanged);
-            device.LicenseSetProgressChanged += Progress(() => LicenseSetProgressChanged);
+            device.ConfigUpdateProgressChanged += Forward(() => ConfigUpdateProgressChanged);
+            device.FirmwareUpdateProgressChanged += Forward(() => FirmwareUpdateProgressChanged);
+            device.BootloaderUpdateProgressChanged += Forward(() => BootloaderUpdateProgressChanged);
+            device.RfidConfigUpdateProgressChanged += Forward(() => RfidConfigUpdateProgressChanged);
+            device.LicenseSetProgressChanged += Forward(() => LicenseSetProgressChanged);
         }
 
         private EventHandler<UpdateFinishedEventArgs> Finished(string what, Func<EventHandler<UpdateFinishedEventArgs>> handlers)
         {
+            var forward = Forward(handlers);
             return (s, e) =>
             {
                 _log.Info(what + (e.Successful ? " successful" : " failed"));
-                var handler = handlers();
-                if (handler != null)
-                {
-                    handler(s, e);
-                }
+                forward(s, e);
                 MainForm?.UIThread(MainForm.UpdateGui);
                 _stepFinished?.Invoke(s, e);
             };
         }
 
-        private static EventHandler<UpdateProgressChangedEventArgs> Progress(Func<EventHandler<UpdateProgressChangedEventArgs>> handlers)
+        /// <summary>Raises the controller's event, as it stands when the device raises its own.</summary>
+        private static EventHandler<T> Forward<T>(Func<EventHandler<T>> handlers)
         {
             return (s, e) =>
             {
