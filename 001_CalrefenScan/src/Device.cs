@@ -546,8 +546,11 @@ namespace Calrefen.Scan
         /// </summary>
         public void Dispose()
         {
-            // This only closes if the device is not already closed. It then clears the legacy
-            // delegates before stopping the native events.
+            // A second call finds the handle unregistered and returns. The first only closes if
+            // the device is not already closed, then clears the legacy delegates before stopping
+            // the native events.
+            if (!Runtime.devices.ContainsKey(handle))
+                return;
             if (State != CommState.Closed)
                 Close();
             onDocument = null;
@@ -595,8 +598,11 @@ namespace Calrefen.Scan
                     _raiseSnapshotEvent -= (SnapshotEventHandler)d;
                 }
             }
-            // The native object is freed last, after every call that uses the handle.
+            // The native object is freed last, after every call that uses the handle. The handle
+            // is unregistered first, and the finalizer is suppressed so it is not freed again.
+            Runtime.devices.Remove(handle);
             ScanApiNative.ObjectFree(handle);
+            GC.SuppressFinalize(this);
         }
 
         /// <summary>

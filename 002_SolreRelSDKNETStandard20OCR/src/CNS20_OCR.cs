@@ -119,8 +119,7 @@ namespace SolreRel.SDK.NETStandard2_0.OCR
         {
             SOCRProcessResults ocrResults = new SOCRProcessResults();
             // Unlike the file path overload, this one derives the format from the front buffer's
-            // content or data URI. A null front buffer is not guarded before
-            // GetImageExtensionFromBase64.
+            // content or data URI. With no front buffer it keeps the same "jpg" default.
             var solreRelResults = mN48_COCR.ProcessImageBuffer(strFrontImageBase64, strBackImageBase64, frontIRImageBase64, frontUVImageBase64, (SolreRel.SDK.OCR.EBarcodeProcessMode)barcodeEnable, (SolreRel.SDK.OCR.EOCRProcessMode)ocrMode);
 
             ocrResults.CardType = solreRelResults.CardType;
@@ -129,7 +128,7 @@ namespace SolreRel.SDK.NETStandard2_0.OCR
             ocrResults.IssuingState = solreRelResults.IssuingState;
 
             // Try to determine file extension from base64 data
-            string fileExtension = GetImageExtensionFromBase64(strFrontImageBase64);
+            string fileExtension = string.IsNullOrEmpty(strFrontImageBase64) ? "jpg" : GetImageExtensionFromBase64(strFrontImageBase64);
 
             ocrResults.mBackImage = solreRelResults.GetImageAsByteArray(EOCRDocumentImageType.Back_Image, fileExtension);
             ocrResults.mFaceImage = solreRelResults.GetImageAsByteArray(EOCRDocumentImageType.Face_Image, fileExtension);

@@ -919,7 +919,6 @@ namespace DeviceUpdater
                 _updateInProgress = false;
                 UpdateGui();
                 _log.Error(ex);
-                throw;
             }
 
             if (_log.IsDebugEnabled)
@@ -1294,6 +1293,7 @@ namespace DeviceUpdater
                 // set-config handler.
                 var reader = new XmlTextReader("Model\\RfidConfig.xsd");
                 XmlSchema schema = XmlSchema.Read(reader, null);
+                reader.Close();
                 // The default file is chosen by looking up the device's production ID. The button
                 // is shown only when the table has that key, as set on connect. An unknown ID
                 // throws here, and the catch below handles it.
@@ -1346,6 +1346,7 @@ namespace DeviceUpdater
                 // executable's folder.
                 var reader = new XmlTextReader("Model\\RfidConfig.xsd");
                 XmlSchema schema = XmlSchema.Read(reader, null);
+                reader.Close();
                 var openFileDialog = new OpenFileDialog { Filter = "Configuration files | *.xml" };
 
                 if (openFileDialog.ShowDialog() == DialogResult.OK)
@@ -1364,6 +1365,8 @@ namespace DeviceUpdater
                         // DTDs or entities referenced by the chosen file.
                         rfidReader.XmlResolver = null;
                         rfidConfig = XDocument.Load(rfidReader);
+                        // Closing the reader closes the file as well.
+                        rfidReader.Close();
                         if (!rfidConfig.Validate(schema))
                         {
                             MessageBox.Show(this, "The selected file does not contain valid RFID configuration data!", "Invalid RFID configuration file", MessageBoxButtons.OK, MessageBoxIcon.Error);

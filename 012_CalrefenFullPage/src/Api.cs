@@ -1542,8 +1542,9 @@ namespace Calrefen.FullPage
         public static void StoreDisplay(int page, int position, Image image)
         {
             // A copy as Bitmap is made so any Image subclass can be converted; its width and
-            // height match the source.
-            byte[] data = Tools.BitmapToRaw(new Bitmap(image));
+            // height match the source. The copy is disposed once its pixels are read.
+            byte[] data;
+            using (Bitmap copy = new Bitmap(image)) data = Tools.BitmapToRaw(copy);
             PsaException.Assert(Dll.StoreDisplayImage((uint)page, (uint)position, data, (uint)image.Width, (uint)image.Height));
         }
 
@@ -1583,7 +1584,8 @@ namespace Calrefen.FullPage
         /// <param name="image">Image</param>
         public static void ShowDisplay(Image image)
         {
-            byte[] data = Tools.BitmapToRaw(new Bitmap(image));
+            byte[] data;
+            using (Bitmap copy = new Bitmap(image)) data = Tools.BitmapToRaw(copy);
             PsaException.Assert(Dll.ShowDisplayImageNoStore(data, (uint)image.Width, (uint)image.Height));
         }
 
@@ -1629,7 +1631,8 @@ namespace Calrefen.FullPage
         /// <param name="image">Image</param>
         public static void ShowDisplay(Image image, string message)
         {
-            byte[] data = Tools.BitmapToRaw(new Bitmap(image));
+            byte[] data;
+            using (Bitmap copy = new Bitmap(image)) data = Tools.BitmapToRaw(copy);
             PsaException.Assert(Dll.ShowDisplayImageNoStoreAndText(data, (uint)image.Width, (uint)image.Height, message));
         }
 

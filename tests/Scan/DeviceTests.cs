@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Calrefen.Scan;
 using Tests.Common;
 using Xunit;
@@ -54,6 +55,22 @@ namespace Tests.Scan
             Pump();
             Assert.Equal(CommState.Unplugged, states.Last());
             Assert.False(device.Plugged);
+
+            // Disposed (twice), a device is no longer held by the runtime.
+            WeakReference disposed = null;
+            Thread thread = new Thread(() =>
+            {
+                Device other = new Device(null);
+                other.Open();
+                other.Dispose();
+                other.Dispose();
+                disposed = new WeakReference(other);
+            });
+            thread.Start();
+            thread.Join();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Assert.False(disposed.IsAlive);
         }
 
         [Fact]

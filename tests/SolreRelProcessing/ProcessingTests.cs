@@ -66,6 +66,9 @@ namespace Tests.SolreRelProcessing
             Assert.Equal("1974-08-12", Text(b, "DateOfBirth", EFieldBinarySource.MRZ));
             Assert.Equal("Female", Text(b, "Sex", EFieldBinarySource.MRZ));
             Assert.Equal(0x89, b.mFrontImage[0]);
+            // A back image alone is read as well.
+            var back = new CNS20_OCR(dev).ProcessImageBuffer(null, Convert.ToBase64String(File.ReadAllBytes(page)));
+            Assert.Equal("X1234567", Text(back, "DocumentNumber", EFieldBinarySource.MRZ));
         }
 
         [Fact]

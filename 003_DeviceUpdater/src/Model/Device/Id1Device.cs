@@ -196,16 +196,18 @@ namespace DeviceUpdater.Model.Device
     }
 
     /// <summary>
-    /// Detaches both handlers and disposes the finished worker so it no longer references this
-    /// device. Removing a new delegate works because delegates compare equal by target and method.
+    /// Detaches both handlers and disposes the finished worker (the sender, as _asyncWorker may
+    /// already be a newer one) so it no longer references this device. Removing a new delegate
+    /// works because delegates compare equal by target and method.
     /// </summary>
     private void AsyncWorker_RunWorkerCompleted(object sender,
       RunWorkerCompletedEventArgs e)
     {
-      _asyncWorker.DoWork -= new DoWorkEventHandler(AsyncSetLicense);
-      _asyncWorker.RunWorkerCompleted -=
+      var worker = (BackgroundWorker)sender;
+      worker.DoWork -= new DoWorkEventHandler(AsyncSetLicense);
+      worker.RunWorkerCompleted -=
         new RunWorkerCompletedEventHandler(AsyncWorker_RunWorkerCompleted);
-      _asyncWorker.Dispose();
+      worker.Dispose();
     }
     #endregion
   }

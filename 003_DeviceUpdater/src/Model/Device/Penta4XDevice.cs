@@ -319,10 +319,11 @@ namespace DeviceUpdater.Model.Device
         private void AsyncWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // Unhooking before Dispose keeps this instance's handlers from staying attached to the
-            // finished worker.
-            _asyncWorker.DoWork -= AsyncSetLicense;
-            _asyncWorker.RunWorkerCompleted -= AsyncWorker_RunWorkerCompleted;
-            _asyncWorker.Dispose();
+            // finished worker. That is the sender: _asyncWorker may already be a newer one.
+            var worker = (BackgroundWorker)sender;
+            worker.DoWork -= AsyncSetLicense;
+            worker.RunWorkerCompleted -= AsyncWorker_RunWorkerCompleted;
+            worker.Dispose();
         }
     }
 }
