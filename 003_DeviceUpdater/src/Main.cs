@@ -1359,7 +1359,7 @@ namespace DeviceUpdater
                     }
                     else
                     {
-                        var rfidFile = new FileStream(openFileDialog.FileName, FileMode.Open);
+                        var rfidFile = new FileStream(openFileDialog.FileName, FileMode.Open, FileAccess.Read);
                         var rfidReader = new XmlTextReader(rfidFile);
                         // Setting XmlResolver to null stops the reader from resolving external
                         // DTDs or entities referenced by the chosen file.

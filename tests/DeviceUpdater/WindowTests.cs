@@ -224,6 +224,21 @@ namespace Tests.DeviceUpdater
                 var time = new DateTime(2024, 3, 1, 12, 30, 0);
                 ((PageScanDevice)app.Device).SetDeviceClock(time);
                 Assert.InRange(app.Device.GetDeviceClock(), time, time.AddSeconds(5));
+
+                // The device clock keeps UTC, whatever the PC's time zone.
+                string zone = Environment.GetEnvironmentVariable("TZ");
+                Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+                TimeZoneInfo.ClearCachedData();
+                try
+                {
+                    ((PageScanDevice)app.Device).SetDeviceClock(DateTime.Now);
+                    Assert.InRange(Calrefen.FullPage.Api.GetRealTimeClock(), DateTime.UtcNow.AddSeconds(-5), DateTime.UtcNow);
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("TZ", zone);
+                    TimeZoneInfo.ClearCachedData();
+                }
             }
         }
 

@@ -195,14 +195,15 @@ namespace DeviceUpdater.Model.Device
             Api.SetBuzzer(settings);
         }
 
+        // The device clock keeps UTC; the window shows and sets the PC's local time.
         public override DateTime GetDeviceClock()
         {
-            return Api.GetRealTimeClock();
+            return Api.GetRealTimeClock().ToLocalTime();
         }
 
         public void SetDeviceClock(DateTime dateTime)
         {
-            Api.SetRealTimeClock(dateTime);
+            Api.SetRealTimeClock(dateTime.ToUniversalTime());
         }
         #endregion
     }
