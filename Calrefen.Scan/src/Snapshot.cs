@@ -12,16 +12,16 @@ namespace Calrefen.Scan
 	{
 		internal Device parent;
 
-		private List<Light> light;
+		private List<Light> lights;
 
-		public List<Light> Lights { get { return light; } }
+		public List<Light> Lights { get { return lights; } }
 		/// <summary>
 		/// The indexes follow the order in which the constructor adds the lights: 0 infrared, 1
 		/// visible, 2 ultraviolet.
 		/// </summary>
-		public Light Infrared { get { return light[0]; } }
-		public Light Visible { get { return light[1]; } }
-		public Light Ultraviolet { get { return light[2]; } }
+		public Light Infrared { get { return lights[0]; } }
+		public Light Visible { get { return lights[1]; } }
+		public Light Ultraviolet { get { return lights[2]; } }
 
 		// WriteOnly properties
 		public Resolution Resolution { set { ScanApiNative.DeviceSnapshotSetScale(parent.handle, (uint)value); } }
@@ -52,10 +52,10 @@ namespace Calrefen.Scan
 		internal Snapshot(Device theParent)
 		{
 			parent = theParent;
-			light = new List<Light>();
-			light.Add(new Light(this, Calrefen.Scan.Light.Infrared));
-			light.Add(new Light(this, Calrefen.Scan.Light.Visible));
-			light.Add(new Light(this, Calrefen.Scan.Light.Ultraviolet));
+			lights = new List<Light>();
+			lights.Add(new Light(this, Calrefen.Scan.Light.Infrared));
+			lights.Add(new Light(this, Calrefen.Scan.Light.Visible));
+			lights.Add(new Light(this, Calrefen.Scan.Light.Ultraviolet));
 
 			ApiException.AssertTrue(ScanApiNative.DeviceSnapshotSetFormat(parent.handle, 1u));
 		}
