@@ -273,18 +273,18 @@ namespace Calrefen.Scan
             UvReactionMrz = ScanApiNative.EventArgsGetScanUvReactionForTest(args, UvReactionTestType.Mrz);
             HasInfraredInk = ScanApiNative.EventArgsGetScanHasInfraredInk(args);
 
-            int nSize = 0;
+            int barcodeCount = 0;
             // A count of zero or less leaves Barcodes empty, but it is never null.
-            nSize = ScanApiNative.EventArgsGetBarcodesCount(args);
+            barcodeCount = ScanApiNative.EventArgsGetBarcodesCount(args);
             Barcodes = new List<byte[]>();
-            for (int i = 0; i < nSize; i++)
+            for (int i = 0; i < barcodeCount; i++)
             {
                 // A zero size adds an empty array, so list positions still match native indices. A
                 // negative size throws OverflowException at the allocation.
-                int nBarcodeSize = ScanApiNative.EventArgsGetBarcodeSize(args, i);
-                byte[] aBarcode = new byte[nBarcodeSize];
-                ScanApiNative.EventArgsGetBarcode(args, i, aBarcode, nBarcodeSize);
-                Barcodes.Add(aBarcode);
+                int barcodeSize = ScanApiNative.EventArgsGetBarcodeSize(args, i);
+                byte[] barcode = new byte[barcodeSize];
+                ScanApiNative.EventArgsGetBarcode(args, i, barcode, barcodeSize);
+                Barcodes.Add(barcode);
             }
         }
     }
