@@ -71,7 +71,7 @@ namespace Calrefen.Scan
 			{
 				// Keys longer than this buffer cannot be read in full by this getter.
 				const int cbKey = 512; // same as API_BITMAP_LINKS_MAX_LEN and API_DICT_MAX_STR_LEN
-				string k, v;
+				string key, value;
 
 				// get the key from the included native buffer
 				IntPtr buf = IntPtr.Zero;
@@ -79,7 +79,7 @@ namespace Calrefen.Scan
 				{
 					buf = Marshal.AllocHGlobal(cbKey);
 					ScanApiNative.IteratorGetKey(it, buf, cbKey);
-					k = Marshal.PtrToStringAnsi((buf));
+					key = Marshal.PtrToStringAnsi((buf));
 				}
 				catch (System.Exception e)
 				{
@@ -103,13 +103,13 @@ namespace Calrefen.Scan
 					int cb = ScanApiNative.IteratorGetValueSize(it);
 					if (cb == 0)
 					{
-						v = "";
+						value = "";
 					}
 					else
 					{
 						buf = Marshal.AllocHGlobal(cb);
 						ScanApiNative.IteratorGetValue(it, buf, cb);
-						v = Marshal.PtrToStringAnsi(buf);
+						value = Marshal.PtrToStringAnsi(buf);
 					}
 				}
 				catch (System.Exception e)
@@ -123,7 +123,7 @@ namespace Calrefen.Scan
 					buf = IntPtr.Zero;
 				}
 
-				return new KeyValuePair<string, string>(k, v);
+				return new KeyValuePair<string, string>(key, value);
 			}
 		}
 
