@@ -35,8 +35,8 @@ namespace Calrefen.Scan
                     // The buffer holds exactly size bytes, and PtrToStringAnsi reads up to the
                     // first zero byte in it.
                     valPointer = Marshal.AllocHGlobal(size);
-                    uint iterated = ScanApiNative.DictionaryGet(handle, keyPointer, valPointer, size);
-                    if (iterated == 0)
+                    uint copied = ScanApiNative.DictionaryGet(handle, keyPointer, valPointer, size);
+                    if (copied == 0)
                         value = null;
                     else
                         value = Marshal.PtrToStringAnsi(valPointer);
