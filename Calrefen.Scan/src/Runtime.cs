@@ -152,27 +152,27 @@ namespace Calrefen.Scan
 
 				// A fixed 512-byte buffer is used, so MRZ text longer than that is cut off by the
 				// native side.
-				IntPtr cbPtr = IntPtr.Zero;
+				IntPtr pMrz = IntPtr.Zero;
 
 				try
 				{
 					// allocate some memory
-					cbPtr = Marshal.AllocHGlobal(512);
+					pMrz = Marshal.AllocHGlobal(512);
 
 					// get contents from events
-					ScanApiNative.EventArgsGetMrz(hEvent, cbPtr, 512);
+					ScanApiNative.EventArgsGetMrz(hEvent, pMrz, 512);
 
 					// translate string to .NET
-					if (cbPtr != IntPtr.Zero)
+					if (pMrz != IntPtr.Zero)
 					{
-						string str = Marshal.PtrToStringAnsi(cbPtr);
+						string mrz = Marshal.PtrToStringAnsi(pMrz);
 
 						// update device delegate 
-						devices[hDev].OnMrzReceived(new MrzEventArgs(str));
+						devices[hDev].OnMrzReceived(new MrzEventArgs(mrz));
 
 						// invoke any user delegate
 						if (devices[hDev].OnMrz != null)
-							devices[hDev].OnMrz(str);
+							devices[hDev].OnMrz(mrz);
 					}
 					else
 					{
@@ -186,13 +186,13 @@ namespace Calrefen.Scan
 				}
 				finally
 				{
-					if (cbPtr != IntPtr.Zero)
+					if (pMrz != IntPtr.Zero)
 					{
 						// free no longer used memory
-						Marshal.FreeHGlobal(cbPtr);
+						Marshal.FreeHGlobal(pMrz);
 					}
 
-					cbPtr = IntPtr.Zero;
+					pMrz = IntPtr.Zero;
 				}
 				break;
 
