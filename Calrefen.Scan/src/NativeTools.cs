@@ -20,13 +20,13 @@ namespace Calrefen.Scan
             if (bitmap == null)
                 return;
 
-            int results_horz = 0;
-            int results_vert = 0;
-            ScanApiNative.EventArgsGetScanResolution(args, out results_horz, out results_vert);
+            int resolution_horz = 0;
+            int resolution_vert = 0;
+            ScanApiNative.EventArgsGetScanResolution(args, out resolution_horz, out resolution_vert);
             // Dividing by inches per metre turns dots per metre into the DPI that SetResolution
             // expects. For example, 15748 gives 400.
-            if (results_horz != 0 && results_vert != 0)
-                bitmap.SetResolution((float)(results_horz / 39.3700787), (float)(results_vert / 39.3700787));
+            if (resolution_horz != 0 && resolution_vert != 0)
+                bitmap.SetResolution((float)(resolution_horz / 39.3700787), (float)(resolution_vert / 39.3700787));
         }
 
         /// <summary>
