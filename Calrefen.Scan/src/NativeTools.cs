@@ -47,8 +47,8 @@ namespace Calrefen.Scan
             GCHandle pinned_scan_result = GCHandle.Alloc(scan_result, GCHandleType.Pinned);
             try
             {
-                IntPtr results_jpeg = pinned_scan_result.AddrOfPinnedObject();
-                ScanApiNative.EventArgsGetScanData(args, results_jpeg, scan_result_size);
+                IntPtr scan_result_ptr = pinned_scan_result.AddrOfPinnedObject();
+                ScanApiNative.EventArgsGetScanData(args, scan_result_ptr, scan_result_size);
             }
             finally
             {
@@ -86,8 +86,8 @@ namespace Calrefen.Scan
             GCHandle pinned_scan_result = GCHandle.Alloc(scan_result, GCHandleType.Pinned);
             try
             {
-                IntPtr results_jpeg = pinned_scan_result.AddrOfPinnedObject();
-                ScanApiNative.EventArgsGetClippedScanData(args, clipping, results_jpeg, scan_result_size);
+                IntPtr scan_result_ptr = pinned_scan_result.AddrOfPinnedObject();
+                ScanApiNative.EventArgsGetClippedScanData(args, clipping, scan_result_ptr, scan_result_size);
             }
             finally
             {
