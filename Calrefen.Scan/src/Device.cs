@@ -368,27 +368,27 @@ namespace Calrefen.Scan
         /// <exception cref="Calrefen.Scan.ApiException">Method failed due to an error. See <c>Description</c>.</exception>
         public Device(string identifier)
         {
-            IntPtr alloc = IntPtr.Zero;
+            IntPtr identifierPtr = IntPtr.Zero;
             try
             {
-                IntPtr h = IntPtr.Zero;
+                IntPtr newHandle = IntPtr.Zero;
                 // A null identifier passes a zero pointer to NewDevice instead of a string.
                 if (identifier != null)
-                    alloc = Marshal.StringToHGlobalAnsi(identifier);
+                    identifierPtr = Marshal.StringToHGlobalAnsi(identifier);
                 // The native call gets an ANSI copy of the identifier, which the finally block
                 // frees whether or not creation succeeds.
-                h = ScanApiNative.NewDevice(alloc);
-                ApiException.AssertNotZero(h);
+                newHandle = ScanApiNative.NewDevice(identifierPtr);
+                ApiException.AssertNotZero(newHandle);
                 // AssertNotZero throws first when creation fails, so a zero handle is never
                 // registered or stored.
-                Runtime.devices[h] = this;
-                handle = h;
+                Runtime.devices[newHandle] = this;
+                handle = newHandle;
             }
             finally
             {
-                if (alloc != IntPtr.Zero)
+                if (identifierPtr != IntPtr.Zero)
                 {
-                    Marshal.FreeHGlobal(alloc);
+                    Marshal.FreeHGlobal(identifierPtr);
                 }
             }
             // These helpers are only created after a successful NewDevice, because a failure
