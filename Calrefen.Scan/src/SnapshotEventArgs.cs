@@ -215,10 +215,10 @@ namespace Calrefen.Scan
             this.args = args;
             // Indices 0 to 3 select the full pane, document, face and MRZ images in that order. An
             // index with no image data yields null.
-            FullPane = NativeTools.GetClippedScan(args, 0);
-            ClippedDocument = NativeTools.GetClippedScan(args, 1);
-            ClippedFace = NativeTools.GetClippedScan(args, 2);
-            ClippedMrzRegion = NativeTools.GetClippedScan(args, 3);
+            FullPane = NativeTools.GetClippedScan(args, (uint)Clipping.None);
+            ClippedDocument = NativeTools.GetClippedScan(args, (uint)Clipping.Document);
+            ClippedFace = NativeTools.GetClippedScan(args, (uint)Clipping.Face);
+            ClippedMrzRegion = NativeTools.GetClippedScan(args, (uint)Clipping.MrzRegion);
             DocumentShape = GetClippedScanShape(Clipping.Document);
 
             // The resolution is read here once. NativeTools reads it again for each bitmap to set
