@@ -57,11 +57,11 @@ namespace SolreRel.SDK.NETStandard2_0.OCR
             // crops, are all encoded with the front file's format.
             if (strFrontImage != null && strFrontImage != "")
             {
-                FileInfo fil = new FileInfo(strFrontImage);
+                FileInfo frontFile = new FileInfo(strFrontImage);
                 // FileInfo.Extension keeps the last dot and the original case, so "scan.JPG" gives
                 // "JPG". A path with no extension gives an empty string, which is then passed on
                 // as the format.
-                fileExtension = fil.Extension.Replace(".", "");
+                fileExtension = frontFile.Extension.Replace(".", "");
             }
 
             // Every image type is requested whether or not its source scan was supplied. What
@@ -74,21 +74,21 @@ namespace SolreRel.SDK.NETStandard2_0.OCR
             if (solreRelResults.mFields != null)
             {
                 ocrResults.mFields = new List<SOCRField>();
-                SOCRField SOCRfield;
+                SOCRField resultField;
                 // Each SDK field is copied member by member into this library's own SOCRField. The
                 // two are distinct types with no conversion, so a member added to one must be
                 // copied here by hand.
                 foreach (SolreRel.SDK.OCR.SOCRField field in solreRelResults.mFields)
                 {
-                    SOCRfield = new SOCRField();
-                    SOCRfield.Aoi = field.Aoi;
-                    SOCRfield.FieldBinarySource = (EFieldBinarySource)field.FieldBinarySource;
-                    SOCRfield.FieldSource = (EFieldSource)field.FieldSource;
-                    SOCRfield.Label = field.Label;
-                    SOCRfield.Score = field.Score;
-                    SOCRfield.Side = (EDocSide)field.Side;
-                    SOCRfield.Text = field.Text;
-                    ocrResults.mFields.Add(SOCRfield);
+                    resultField = new SOCRField();
+                    resultField.Aoi = field.Aoi;
+                    resultField.FieldBinarySource = (EFieldBinarySource)field.FieldBinarySource;
+                    resultField.FieldSource = (EFieldSource)field.FieldSource;
+                    resultField.Label = field.Label;
+                    resultField.Score = field.Score;
+                    resultField.Side = (EDocSide)field.Side;
+                    resultField.Text = field.Text;
+                    ocrResults.mFields.Add(resultField);
                 }
             }
 
@@ -137,18 +137,18 @@ namespace SolreRel.SDK.NETStandard2_0.OCR
             if (solreRelResults.mFields != null)
             {
                 ocrResults.mFields = new List<SOCRField>();
-                SOCRField SOCRfield;
+                SOCRField resultField;
                 foreach (SolreRel.SDK.OCR.SOCRField field in solreRelResults.mFields)
                 {
-                    SOCRfield = new SOCRField();
-                    SOCRfield.Aoi = field.Aoi;
-                    SOCRfield.FieldBinarySource = (EFieldBinarySource)field.FieldBinarySource;
-                    SOCRfield.FieldSource = (EFieldSource)field.FieldSource;
-                    SOCRfield.Label = field.Label;
-                    SOCRfield.Score = field.Score;
-                    SOCRfield.Side = (EDocSide)field.Side;
-                    SOCRfield.Text = field.Text;
-                    ocrResults.mFields.Add(SOCRfield);
+                    resultField = new SOCRField();
+                    resultField.Aoi = field.Aoi;
+                    resultField.FieldBinarySource = (EFieldBinarySource)field.FieldBinarySource;
+                    resultField.FieldSource = (EFieldSource)field.FieldSource;
+                    resultField.Label = field.Label;
+                    resultField.Score = field.Score;
+                    resultField.Side = (EDocSide)field.Side;
+                    resultField.Text = field.Text;
+                    ocrResults.mFields.Add(resultField);
                 }
             }
 
