@@ -147,12 +147,12 @@ namespace DeviceUpdater
             // The build year in the title comes from the executable's last write time. The version
             // comes from the file version attribute, and without that attribute only the product
             // name is shown.
-            object[] array = Assembly.GetExecutingAssembly().GetCustomAttributes(typeof(AssemblyFileVersionAttribute), true);
+            object[] fileVersionAttributes = Assembly.GetExecutingAssembly().GetCustomAttributes(typeof(AssemblyFileVersionAttribute), true);
             string version = "";
 
-            if (array.Length > 0)
+            if (fileVersionAttributes.Length > 0)
             {
-                var attribute = (AssemblyFileVersionAttribute)array[0];
+                var attribute = (AssemblyFileVersionAttribute)fileVersionAttributes[0];
                 if (attribute != null)
                 {
                     version = attribute.Version;
