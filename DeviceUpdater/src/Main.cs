@@ -97,13 +97,13 @@ namespace DeviceUpdater
         private Button btnDeviceCompareConfig;
         private ToolTip toolTip;
         private TabPage tpScr;
-        private TableLayoutPanel tableLayoutPanel1;
+        private TableLayoutPanel tlpDeviceActionScr;
         internal Button btnScrGotoPcsc;
         internal Button btnScrGoToMaintenance;
         private Button btnDeviceReboot;
         private TabPage tpBuzzer;
         private TableLayoutPanel tlpDeviceActionBuzzer;
-        private Label label1;
+        private Label lblBuzzerVolume;
         private ComboBox cbBuzzerVolume;
         private Button btnGetBuzzerVolume;
         private Button btnSetBuzzerVolume;
@@ -2023,14 +2023,14 @@ namespace DeviceUpdater
             btnRfidResetConfig = new Button();
             btnRfidSetConfig = new Button();
             tpScr = new TabPage();
-            tableLayoutPanel1 = new TableLayoutPanel();
+            tlpDeviceActionScr = new TableLayoutPanel();
             btnScrGotoPcsc = new Button();
             btnScrGoToMaintenance = new Button();
             tpBuzzer = new TabPage();
             tlpDeviceActionBuzzer = new TableLayoutPanel();
             btnGetBuzzerVolume = new Button();
             btnSetBuzzerVolume = new Button();
-            label1 = new Label();
+            lblBuzzerVolume = new Label();
             cbBuzzerVolume = new ComboBox();
             tpLicense = new TabPage();
             tlpDeviceActionLicense = new TableLayoutPanel();
@@ -2065,7 +2065,7 @@ namespace DeviceUpdater
             tpRfidReader.SuspendLayout();
             tlpDeviceActionRfid.SuspendLayout();
             tpScr.SuspendLayout();
-            tableLayoutPanel1.SuspendLayout();
+            tlpDeviceActionScr.SuspendLayout();
             tpBuzzer.SuspendLayout();
             tlpDeviceActionBuzzer.SuspendLayout();
             tpLicense.SuspendLayout();
@@ -2737,7 +2737,7 @@ namespace DeviceUpdater
             btnRfidSetConfig.Click += BtnRfidSetConfig_Click;
 
             // tpScr
-            tpScr.Controls.Add(tableLayoutPanel1);
+            tpScr.Controls.Add(tlpDeviceActionScr);
             tpScr.Location = new Point(4, 22);
             tpScr.Name = "tpScr";
             tpScr.Size = new Size(224, 217);
@@ -2746,27 +2746,27 @@ namespace DeviceUpdater
             toolTip.SetToolTip(tpScr, "Smart Card Reader Options");
             tpScr.UseVisualStyleBackColor = true;
 
-            // tableLayoutPanel1
-            tableLayoutPanel1.ColumnCount = 2;
-            tableLayoutPanel1.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50F));
-            tableLayoutPanel1.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50F));
-            tableLayoutPanel1.Controls.Add(btnScrGotoPcsc, 1, 0);
-            tableLayoutPanel1.Controls.Add(btnScrGoToMaintenance, 0, 0);
-            tableLayoutPanel1.Dock = DockStyle.Fill;
-            tableLayoutPanel1.Location = new Point(0, 0);
-            tableLayoutPanel1.Name = "tableLayoutPanel1";
-            tableLayoutPanel1.RowCount = 9;
-            tableLayoutPanel1.RowStyles.Add(new RowStyle(SizeType.Absolute, 30F));
-            tableLayoutPanel1.RowStyles.Add(new RowStyle(SizeType.Absolute, 30F));
-            tableLayoutPanel1.RowStyles.Add(new RowStyle(SizeType.Absolute, 30F));
-            tableLayoutPanel1.RowStyles.Add(new RowStyle(SizeType.Absolute, 30F));
-            tableLayoutPanel1.RowStyles.Add(new RowStyle(SizeType.Absolute, 30F));
-            tableLayoutPanel1.RowStyles.Add(new RowStyle(SizeType.Absolute, 30F));
-            tableLayoutPanel1.RowStyles.Add(new RowStyle(SizeType.Absolute, 30F));
-            tableLayoutPanel1.RowStyles.Add(new RowStyle(SizeType.Absolute, 30F));
-            tableLayoutPanel1.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
-            tableLayoutPanel1.Size = new Size(224, 217);
-            tableLayoutPanel1.TabIndex = 2;
+            // tlpDeviceActionScr
+            tlpDeviceActionScr.ColumnCount = 2;
+            tlpDeviceActionScr.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50F));
+            tlpDeviceActionScr.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50F));
+            tlpDeviceActionScr.Controls.Add(btnScrGotoPcsc, 1, 0);
+            tlpDeviceActionScr.Controls.Add(btnScrGoToMaintenance, 0, 0);
+            tlpDeviceActionScr.Dock = DockStyle.Fill;
+            tlpDeviceActionScr.Location = new Point(0, 0);
+            tlpDeviceActionScr.Name = "tlpDeviceActionScr";
+            tlpDeviceActionScr.RowCount = 9;
+            tlpDeviceActionScr.RowStyles.Add(new RowStyle(SizeType.Absolute, 30F));
+            tlpDeviceActionScr.RowStyles.Add(new RowStyle(SizeType.Absolute, 30F));
+            tlpDeviceActionScr.RowStyles.Add(new RowStyle(SizeType.Absolute, 30F));
+            tlpDeviceActionScr.RowStyles.Add(new RowStyle(SizeType.Absolute, 30F));
+            tlpDeviceActionScr.RowStyles.Add(new RowStyle(SizeType.Absolute, 30F));
+            tlpDeviceActionScr.RowStyles.Add(new RowStyle(SizeType.Absolute, 30F));
+            tlpDeviceActionScr.RowStyles.Add(new RowStyle(SizeType.Absolute, 30F));
+            tlpDeviceActionScr.RowStyles.Add(new RowStyle(SizeType.Absolute, 30F));
+            tlpDeviceActionScr.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
+            tlpDeviceActionScr.Size = new Size(224, 217);
+            tlpDeviceActionScr.TabIndex = 2;
 
             // btnScrGotoPcsc
             btnScrGotoPcsc.BackColor = SystemColors.ControlLightLight;
@@ -2810,7 +2810,7 @@ namespace DeviceUpdater
             tlpDeviceActionBuzzer.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50F));
             tlpDeviceActionBuzzer.Controls.Add(btnGetBuzzerVolume, 1, 1);
             tlpDeviceActionBuzzer.Controls.Add(btnSetBuzzerVolume, 0, 1);
-            tlpDeviceActionBuzzer.Controls.Add(label1, 0, 0);
+            tlpDeviceActionBuzzer.Controls.Add(lblBuzzerVolume, 0, 0);
             tlpDeviceActionBuzzer.Controls.Add(cbBuzzerVolume, 1, 0);
             tlpDeviceActionBuzzer.Dock = DockStyle.Fill;
             tlpDeviceActionBuzzer.Location = new Point(0, 0);
@@ -2852,14 +2852,14 @@ namespace DeviceUpdater
             btnSetBuzzerVolume.UseVisualStyleBackColor = false;
             btnSetBuzzerVolume.Click += BtnSetBuzzerVolume_Click;
 
-            // label1
-            label1.Dock = DockStyle.Fill;
-            label1.Location = new Point(3, 0);
-            label1.Name = "label1";
-            label1.Size = new Size(106, 30);
-            label1.TabIndex = 8;
-            label1.Text = "Volume";
-            label1.TextAlign = ContentAlignment.MiddleLeft;
+            // lblBuzzerVolume
+            lblBuzzerVolume.Dock = DockStyle.Fill;
+            lblBuzzerVolume.Location = new Point(3, 0);
+            lblBuzzerVolume.Name = "lblBuzzerVolume";
+            lblBuzzerVolume.Size = new Size(106, 30);
+            lblBuzzerVolume.TabIndex = 8;
+            lblBuzzerVolume.Text = "Volume";
+            lblBuzzerVolume.TextAlign = ContentAlignment.MiddleLeft;
 
             // cbBuzzerVolume
             cbBuzzerVolume.DropDownStyle = ComboBoxStyle.DropDownList;
@@ -3063,7 +3063,7 @@ namespace DeviceUpdater
             tpRfidReader.ResumeLayout(false);
             tlpDeviceActionRfid.ResumeLayout(false);
             tpScr.ResumeLayout(false);
-            tableLayoutPanel1.ResumeLayout(false);
+            tlpDeviceActionScr.ResumeLayout(false);
             tpBuzzer.ResumeLayout(false);
             tlpDeviceActionBuzzer.ResumeLayout(false);
             tpLicense.ResumeLayout(false);
