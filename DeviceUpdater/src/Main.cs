@@ -1614,7 +1614,7 @@ namespace DeviceUpdater
             }
         }
 
-        private void PictureBox1_DoubleClick(object sender, EventArgs e)
+        private void PbLogo_DoubleClick(object sender, EventArgs e)
         {
             // The check requires Shift alone to be held. Turning the compatibility checks off asks
             // for confirmation, while turning them back on does not.
@@ -1628,7 +1628,7 @@ namespace DeviceUpdater
             }
         }
 
-        private void PictureBox2_DoubleClick(object sender, EventArgs e)
+        private void PbTitle_DoubleClick(object sender, EventArgs e)
         {
         }
 
@@ -2117,7 +2117,7 @@ namespace DeviceUpdater
             pbTitle.Size = new Size(250, 48);
             pbTitle.TabIndex = 4;
             pbTitle.TabStop = false;
-            pbTitle.DoubleClick += PictureBox2_DoubleClick;
+            pbTitle.DoubleClick += PbTitle_DoubleClick;
 
             // pbLogo
             pbLogo.Anchor = AnchorStyles.Top | AnchorStyles.Right;
@@ -2128,7 +2128,7 @@ namespace DeviceUpdater
             pbLogo.SizeMode = PictureBoxSizeMode.Zoom;
             pbLogo.TabIndex = 3;
             pbLogo.TabStop = false;
-            pbLogo.DoubleClick += PictureBox1_DoubleClick;
+            pbLogo.DoubleClick += PbLogo_DoubleClick;
 
             // gbDeviceInformation
             gbDeviceInformation.BackColor = Color.Transparent;
