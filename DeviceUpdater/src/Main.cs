@@ -1299,8 +1299,8 @@ namespace DeviceUpdater
                 // throws here, and the catch below handles it.
                 string resourceName = "DeviceUpdater.Resources.RfidConfig_" + MainController.Instance._rfidConfigTable[MainController.Instance.Device.ProdId] + ".xml";
                 Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName);
-                var rfidFile = new XmlTextReader(stream);
-                rfidDefaultConfig = XDocument.Load(rfidFile);
+                var rfidReader = new XmlTextReader(stream);
+                rfidDefaultConfig = XDocument.Load(rfidReader);
 
                 if (!rfidDefaultConfig.Validate(schema))
                 {
