@@ -28,10 +28,10 @@ namespace DeviceUpdater
             }
 
             // Set Version
-            FileVersionInfo v = FileVersionInfo.GetVersionInfo(Application.ExecutablePath);
+            FileVersionInfo versionInfo = FileVersionInfo.GetVersionInfo(Application.ExecutablePath);
 
             log.Info("********************************************************************************");
-            log.Info("*** Start " + v.CompanyName + " " + v.ProductName + " " + v.FileVersion + " " + v.LegalCopyright);
+            log.Info("*** Start " + versionInfo.CompanyName + " " + versionInfo.ProductName + " " + versionInfo.FileVersion + " " + versionInfo.LegalCopyright);
             log.Info("********************************************************************************");
 
             // Stays -1 when an exception is caught or when CallMode is neither Dup nor Dump.

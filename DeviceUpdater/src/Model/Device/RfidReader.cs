@@ -110,11 +110,11 @@ namespace DeviceUpdater.Model.Device
     {
       if (log.IsDebugEnabled) { log.Debug(LogUtils.GetEnterLog(MethodBase.GetCurrentMethod())); }
 
-      Boolean bIsConnected = (readerHandle != System.IntPtr.Zero);
+      Boolean isConnected = (readerHandle != System.IntPtr.Zero);
 
-      if (log.IsDebugEnabled) { log.Debug(LogUtils.GetLeaveLog(MethodBase.GetCurrentMethod(), bIsConnected)); }
+      if (log.IsDebugEnabled) { log.Debug(LogUtils.GetLeaveLog(MethodBase.GetCurrentMethod(), isConnected)); }
 
-      return bIsConnected;
+      return isConnected;
     }
 
     public void SendApdu(byte[] apdu)
