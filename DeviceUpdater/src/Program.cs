@@ -45,7 +45,6 @@ namespace DeviceUpdater
                 Application.EnableVisualStyles();
                 Application.SetCompatibleTextRenderingDefault(false);
 
-                MainController tempInstance = MainController.Instance;
                 MainController.MainForm = new Main();
                 // Created hidden before Initialize runs, so MainForm is already set when the
                 // controller starts.
