@@ -124,20 +124,20 @@ namespace SolreRel.SDK.NETStandard2_0.Document
                 // A new list is created on every call, so fields from an earlier call are never
                 // appended to.
                 sDocumentInfo.Fields = new List<OCR.SOCRField>();
-                OCR.SOCRField returnStr;
-                foreach (SDK.OCR.SOCRField str in NS48_sDocumentInfo.Fields)
+                OCR.SOCRField field;
+                foreach (SDK.OCR.SOCRField engineField in NS48_sDocumentInfo.Fields)
                 {
                     // Each engine field is converted into this layer's SOCRField type; a member
                     // left uncopied here never reaches the caller.
-                    returnStr = new OCR.SOCRField();
-                    returnStr.Aoi = str.Aoi;
-                    returnStr.FieldBinarySource = str.FieldBinarySource;
-                    returnStr.FieldSource = str.FieldSource;
-                    returnStr.Label = str.Label;
-                    returnStr.Score = str.Score;
-                    returnStr.Side = str.Side;
-                    returnStr.Text = str.Text;
-                    sDocumentInfo.Fields.Add(returnStr);
+                    field = new OCR.SOCRField();
+                    field.Aoi = engineField.Aoi;
+                    field.FieldBinarySource = engineField.FieldBinarySource;
+                    field.FieldSource = engineField.FieldSource;
+                    field.Label = engineField.Label;
+                    field.Score = engineField.Score;
+                    field.Side = engineField.Side;
+                    field.Text = engineField.Text;
+                    sDocumentInfo.Fields.Add(field);
 
                 }
             }
