@@ -263,12 +263,12 @@ namespace Calrefen.Scan
         {
             // The size is passed separately from buf, so it is not checked against buf.Length
             // here.
-            GCHandle resBytesHandle = GCHandle.Alloc(buf, GCHandleType.Pinned);
-            IntPtr resPtr = resBytesHandle.AddrOfPinnedObject();
+            GCHandle bufHandle = GCHandle.Alloc(buf, GCHandleType.Pinned);
+            IntPtr bufPtr = bufHandle.AddrOfPinnedObject();
             try {
-                Exception.AssertTrue(CalrefenScanNative.Dev_SetFlash(Handle, resPtr, offset, size, IntPtr.Zero));
+                Exception.AssertTrue(CalrefenScanNative.Dev_SetFlash(Handle, bufPtr, offset, size, IntPtr.Zero));
             } finally {
-                resBytesHandle.Free();
+                bufHandle.Free();
             }
         }
 
@@ -410,7 +410,6 @@ namespace Calrefen.Scan
 
             GCHandle resBytesHandle = GCHandle.Alloc(rgbData, GCHandleType.Pinned);
             IntPtr resPtr = resBytesHandle.AddrOfPinnedObject();
-            Bitmap bmp = null;
             try
             {
                 Exception.AssertTrue(CalrefenScanNative.Dev_ColorMemoryToRgb24Get(Handle, resPtr, size));
@@ -421,8 +420,7 @@ namespace Calrefen.Scan
 
             // The bitmap is built only after the handle has been freed, because the managed array
             // stays valid once it is unpinned.
-            bmp = ExTools.Rgb24ToBitmap(rgbData, width, height);
-            return bmp;
+            return ExTools.Rgb24ToBitmap(rgbData, width, height);
         }
 
         /// <summary>
@@ -432,22 +430,22 @@ namespace Calrefen.Scan
         {
             // The image is sent as packed RGB together with its own width and height.
             byte[] inputArray = ExTools.BitmapToRgb24(image);
-            GCHandle resBytesHandle = GCHandle.Alloc(inputArray, GCHandleType.Pinned);
-            IntPtr resPtr = resBytesHandle.AddrOfPinnedObject();
+            GCHandle inputHandle = GCHandle.Alloc(inputArray, GCHandleType.Pinned);
+            IntPtr inputPtr = inputHandle.AddrOfPinnedObject();
             try
             {
-                Exception.AssertTrue(CalrefenScanNative.Dev_ColorRgb24ToMemory(Handle, resPtr, image.Width, image.Height, (int)res, (int)light, (int)color, (int)config));
+                Exception.AssertTrue(CalrefenScanNative.Dev_ColorRgb24ToMemory(Handle, inputPtr, image.Width, image.Height, (int)res, (int)light, (int)color, (int)config));
             }
             finally
             {
-                resBytesHandle.Free();
+                inputHandle.Free();
             }
         }
 
         public bool FindDocumentClipping(Bitmap image, Resolution res, bool isInverted, double extraMargin, bool useFallback) {
             byte[] inputArray = ExTools.BitmapToRgb24(image);
-            GCHandle resBytesHandle = GCHandle.Alloc(inputArray, GCHandleType.Pinned);
-            IntPtr resPtr = resBytesHandle.AddrOfPinnedObject();
+            GCHandle inputHandle = GCHandle.Alloc(inputArray, GCHandleType.Pinned);
+            IntPtr inputPtr = inputHandle.AddrOfPinnedObject();
             bool successfulDetect = false;
             try            
             {
@@ -456,7 +454,7 @@ namespace Calrefen.Scan
                 int ppmx = (int)(image.HorizontalResolution * 39.3700787);
                 int ppmy = (int)(image.VerticalResolution * 39.3700787);
                 Exception.AssertTrue(
-                    CalrefenScanNative.Dev_FindClipDocument(resPtr, image.Width, image.Height, ppmx, ppmy, (int)res, isInverted, extraMargin, useFallback)
+                    CalrefenScanNative.Dev_FindClipDocument(inputPtr, image.Width, image.Height, ppmx, ppmy, (int)res, isInverted, extraMargin, useFallback)
                 );
                 successfulDetect = true;
             }
@@ -467,7 +465,7 @@ namespace Calrefen.Scan
             }
             finally
             {
-                resBytesHandle.Free();
+                inputHandle.Free();
             }
             return successfulDetect;
         }
@@ -476,8 +474,8 @@ namespace Calrefen.Scan
             Bitmap newImage = null;
 
             byte[] inputArray = ExTools.BitmapToRgb24(image);
-            GCHandle resBytesHandle = GCHandle.Alloc(inputArray, GCHandleType.Pinned);
-            IntPtr resPtr = resBytesHandle.AddrOfPinnedObject();
+            GCHandle inputHandle = GCHandle.Alloc(inputArray, GCHandleType.Pinned);
+            IntPtr inputPtr = inputHandle.AddrOfPinnedObject();
             // A default GCHandle is not allocated, so the finally block frees it only when the
             // result buffer was actually pinned.
             GCHandle resultBytesHandle = new GCHandle();
@@ -488,7 +486,7 @@ namespace Calrefen.Scan
                 int resultSize = 0;
                 // This call reports the clipped width, height and byte size. It must come before
                 // Dev_GetClipDocument, which copies out the result held on the native side.
-                Exception.AssertTrue(CalrefenScanNative.Dev_PerformClipDocument(resPtr, image.Width, image.Height, out width, out height, out resultSize));
+                Exception.AssertTrue(CalrefenScanNative.Dev_PerformClipDocument(inputPtr, image.Width, image.Height, out width, out height, out resultSize));
 
                 // A result size of zero means nothing was clipped, and the method then returns
                 // null instead of a bitmap.
@@ -508,7 +506,7 @@ namespace Calrefen.Scan
             }
             finally
             {
-                resBytesHandle.Free();
+                inputHandle.Free();
                 if (resultBytesHandle.IsAllocated) resultBytesHandle.Free();
             }
             return newImage;
@@ -535,7 +533,7 @@ namespace Calrefen.Scan
                     ppmx,
                     ppmy,
                     subsampling,
-                    (uint)( isInverted ? BoolTrue : BoolFalse),
+                    isInverted ? BoolTrue : BoolFalse,
                     textHandle.AddrOfPinnedObject(),
                     (uint)textOut.Count(),
                     out angle
@@ -720,14 +718,14 @@ namespace Calrefen.Scan
         {
             // The whole buffer is written under the given key, and its length is taken from the
             // array.
-            GCHandle resHandle = GCHandle.Alloc(buffer, GCHandleType.Pinned);
+            GCHandle bufferHandle = GCHandle.Alloc(buffer, GCHandleType.Pinned);
             try
             {
-                IntPtr resPtr = resHandle.AddrOfPinnedObject();
-                Exception.AssertTrue(CalrefenScanNative.Dev_EepromSetValue(Handle, key, resPtr, (UInt32)buffer.Length));
+                IntPtr bufferPtr = bufferHandle.AddrOfPinnedObject();
+                Exception.AssertTrue(CalrefenScanNative.Dev_EepromSetValue(Handle, key, bufferPtr, (UInt32)buffer.Length));
             }
             finally {
-                resHandle.Free();
+                bufferHandle.Free();
             }
         }
         
@@ -761,7 +759,6 @@ namespace Calrefen.Scan
         }
 
         public void SetProximityHandler(OnProximity handler) {
-            OnProximity oldHandler = currentHandler;
             // Keeping the delegate in a field holds a managed reference while native code may
             // still call it. A delegate passed only as an argument could be collected while its
             // pointer is still in use.
@@ -770,8 +767,6 @@ namespace Calrefen.Scan
         }
         
         public void SetProximity(bool active, int threshold, int interval) {
-            // Prevent the GC from collecting the handler
-            OnProximity oldHandler = currentHandler;
             Exception.AssertTrue(CalrefenScanNative.Dev_SetProximity(Handle, active ? 1 : 0, threshold, interval));
         }
         
@@ -807,7 +802,7 @@ namespace Calrefen.Scan
         public static unsafe Bitmap Rgb24ToBitmap(byte[] bmpData, int width, int height)
         {
             Bitmap bmp = new Bitmap(width, height, PixelFormat.Format32bppRgb);
-            BitmapData newBdata = (BitmapData)bmp.LockBits(new Rectangle(0, 0, (width), height), ImageLockMode.ReadWrite, bmp.PixelFormat);
+            BitmapData newBdata = bmp.LockBits(new Rectangle(0, 0, (width), height), ImageLockMode.ReadWrite, bmp.PixelFormat);
 
             for (int y = 0; y < height; y++)
             {
@@ -836,7 +831,7 @@ namespace Calrefen.Scan
 
             // The output is packed RGB with no row padding, in the layout that Rgb24ToBitmap and
             // the native calls read.
-            byte[] array = new byte[image.Width * image.Height * 3];
+            byte[] rgbData = new byte[image.Width * image.Height * 3];
 
             // Locking as Format24bppRgb makes GDI+ convert any source pixel format, so the loop
             // below always sees 3 bytes per pixel.
@@ -852,9 +847,9 @@ namespace Calrefen.Scan
                     for (int j = 0; j < data.Width; j++)
                     {
                         // This is the reverse of the B,G,R memory order, so the output runs R,G,B.
-                        array[((i * image.Width) + j) * 3] = pixelData[(j * 3) + 2];
-                        array[(((i * image.Width) + j) * 3) + 1] = pixelData[(j * 3) + 1];
-                        array[(((i * image.Width) + j) * 3) + 2] = pixelData[j * 3];
+                        rgbData[((i * image.Width) + j) * 3] = pixelData[(j * 3) + 2];
+                        rgbData[(((i * image.Width) + j) * 3) + 1] = pixelData[(j * 3) + 1];
+                        rgbData[(((i * image.Width) + j) * 3) + 2] = pixelData[j * 3];
                     }
                 }
             }
@@ -862,7 +857,7 @@ namespace Calrefen.Scan
             {
                 image.UnlockBits(data);
             }
-            return array;
+            return rgbData;
         }
     }
 
@@ -925,7 +920,7 @@ namespace Calrefen.Scan
             Encoding encoding = Encoding.ASCII;
             // The text ends at the first zero byte. If the buffer has no zero, the whole array is
             // decoded.
-            int length = Array.FindIndex(data, 0, (x) => (x == (Byte)0));
+            int length = Array.FindIndex(data, 0, (x) => (x == 0));
             if (length >= 0)
                 return encoding.GetString(data, 0, length);
             else
