@@ -540,28 +540,28 @@ namespace SolreRel.SDK.NETStandard2_0.Devices
         /// </summary>
         public void CalrefenPenta_SetAndRunDeviceBuzzer(SCalrefenPentaBuzzerSettings pSettings)
         {
-            SDK.Devices.SCalrefenPentaBuzzerSettings dPbzSettings = new SDK.Devices.SCalrefenPentaBuzzerSettings();
-            dPbzSettings.Duration = pSettings.Duration;
-            dPbzSettings.HighTime = pSettings.HighTime;
-            dPbzSettings.LowTime = pSettings.LowTime;
-            dPbzSettings.Volume = pSettings.Volume;
+            SDK.Devices.SCalrefenPentaBuzzerSettings sdkSettings = new SDK.Devices.SCalrefenPentaBuzzerSettings();
+            sdkSettings.Duration = pSettings.Duration;
+            sdkSettings.HighTime = pSettings.HighTime;
+            sdkSettings.LowTime = pSettings.LowTime;
+            sdkSettings.Volume = pSettings.Volume;
 
-            mN48_Devices.CalrefenPenta_SetAndRunDeviceBuzzer(dPbzSettings);
+            mN48_Devices.CalrefenPenta_SetAndRunDeviceBuzzer(sdkSettings);
         }
 
         public SCalrefenPentaBuzzerSettings CalrefenPenta_GetDeviceBuzzerSettings()
         {
-            SCalrefenPentaBuzzerSettings dPbzSettings = new SCalrefenPentaBuzzerSettings();
-            SDK.Devices.SCalrefenPentaBuzzerSettings dPbzSettings2 = new SDK.Devices.SCalrefenPentaBuzzerSettings();
+            SCalrefenPentaBuzzerSettings result = new SCalrefenPentaBuzzerSettings();
+            SDK.Devices.SCalrefenPentaBuzzerSettings sdkSettings = new SDK.Devices.SCalrefenPentaBuzzerSettings();
 
-            dPbzSettings2 = mN48_Devices.CalrefenPenta_GetDeviceBuzzerSettings();
+            sdkSettings = mN48_Devices.CalrefenPenta_GetDeviceBuzzerSettings();
 
-            dPbzSettings.Duration = dPbzSettings2.Duration;
-            dPbzSettings.HighTime = dPbzSettings2.HighTime;
-            dPbzSettings.LowTime = dPbzSettings2.LowTime;
-            dPbzSettings.Volume = dPbzSettings2.Volume;
+            result.Duration = sdkSettings.Duration;
+            result.HighTime = sdkSettings.HighTime;
+            result.LowTime = sdkSettings.LowTime;
+            result.Volume = sdkSettings.Volume;
 
-            return dPbzSettings;
+            return result;
         }
 
         /// <summary>
@@ -569,15 +569,15 @@ namespace SolreRel.SDK.NETStandard2_0.Devices
         /// </summary>
         public void CalrefenPenta_SetAndRunDeviceLed(bool active, SCalrefenPentaLedSettings settings)
         {
-            SDK.Devices.SCalrefenPentaLedSettings dPlSettings = new SDK.Devices.SCalrefenPentaLedSettings();
-            dPlSettings.Color = (SDK.Devices.ECalrefenPentaLedColor)settings.Color;
-            dPlSettings.Duration = settings.Duration;
-            dPlSettings.Enabled = settings.Enabled;
-            dPlSettings.HighTime = settings.HighTime;
-            dPlSettings.LowTime = settings.LowTime;
-            dPlSettings.Usage = (SDK.Devices.ECalrefenPentaLedUsage)settings.Usage;
+            SDK.Devices.SCalrefenPentaLedSettings sdkSettings = new SDK.Devices.SCalrefenPentaLedSettings();
+            sdkSettings.Color = (SDK.Devices.ECalrefenPentaLedColor)settings.Color;
+            sdkSettings.Duration = settings.Duration;
+            sdkSettings.Enabled = settings.Enabled;
+            sdkSettings.HighTime = settings.HighTime;
+            sdkSettings.LowTime = settings.LowTime;
+            sdkSettings.Usage = (SDK.Devices.ECalrefenPentaLedUsage)settings.Usage;
 
-            mN48_Devices.CalrefenPenta_SetAndRunDeviceLed(active, dPlSettings);
+            mN48_Devices.CalrefenPenta_SetAndRunDeviceLed(active, sdkSettings);
         }
 
         /// <summary>
@@ -585,27 +585,26 @@ namespace SolreRel.SDK.NETStandard2_0.Devices
         /// </summary>
         public SCalrefenPentaLedSettings CalrefenPenta_GetDeviceLedSettings(bool active)
         {
-            SCalrefenPentaLedSettings dPlSettings = new SCalrefenPentaLedSettings();
-            SDK.Devices.SCalrefenPentaLedSettings dPlSettings2 = new SDK.Devices.SCalrefenPentaLedSettings();
+            SCalrefenPentaLedSettings result = new SCalrefenPentaLedSettings();
+            SDK.Devices.SCalrefenPentaLedSettings sdkSettings = new SDK.Devices.SCalrefenPentaLedSettings();
 
-            dPlSettings2 = mN48_Devices.CalrefenPenta_GetDeviceLedSettings(active);
+            sdkSettings = mN48_Devices.CalrefenPenta_GetDeviceLedSettings(active);
 
-            dPlSettings.Color = (ECalrefenPentaLedColor)dPlSettings2.Color;
-            dPlSettings.Duration = dPlSettings2.Duration;
-            dPlSettings.Enabled = dPlSettings2.Enabled;
-            dPlSettings.HighTime = dPlSettings2.HighTime;
-            dPlSettings.LowTime = dPlSettings2.LowTime;
-            dPlSettings.Usage = (ECalrefenPentaLedUsage)dPlSettings2.Usage;
+            result.Color = (ECalrefenPentaLedColor)sdkSettings.Color;
+            result.Duration = sdkSettings.Duration;
+            result.Enabled = sdkSettings.Enabled;
+            result.HighTime = sdkSettings.HighTime;
+            result.LowTime = sdkSettings.LowTime;
+            result.Usage = (ECalrefenPentaLedUsage)sdkSettings.Usage;
 
-            return dPlSettings;
+            return result;
         }
 
         public void CalrefenPenta_SetAndRunDeviceExternalLed(ECalrefenPentaLedColor lColor)
         {
             // A direct cast, so this enum's member order and byte values must stay identical to
             // the SDK enum's.
-            SDK.Devices.ECalrefenPentaLedColor eDPlColor = (SDK.Devices.ECalrefenPentaLedColor)lColor;
-            mN48_Devices.CalrefenPenta_SetAndRunDeviceExternalLed(eDPlColor);
+            mN48_Devices.CalrefenPenta_SetAndRunDeviceExternalLed((SDK.Devices.ECalrefenPentaLedColor)lColor);
         }
 
         private void ESeekM500OnNewEvent(object sender, EventArgs e)
