@@ -28,54 +28,54 @@ namespace SolreRel.SDK.NETStandard2_0.Barcode
         /// </summary>
         public int GetBarcodeFields(string strImageFileName, ref List<SBarcodeField> lstBarcodeField)
         {
-            int rV = -1;
+            int result = -1;
 
-            List<SolreRel.SDK.Barcode.SBarcodeField> p_barcodeFields = new List<SolreRel.SDK.Barcode.SBarcodeField>();
+            List<SolreRel.SDK.Barcode.SBarcodeField> innerFields = new List<SolreRel.SDK.Barcode.SBarcodeField>();
 
             // A null list skips the copy, and the inner call then receives an empty list.
             if (lstBarcodeField != null)
             {
-                p_barcodeFields = new List<SolreRel.SDK.Barcode.SBarcodeField>();
+                innerFields = new List<SolreRel.SDK.Barcode.SBarcodeField>();
 
-                SolreRel.SDK.Barcode.SBarcodeField p_barcodeField;
+                SolreRel.SDK.Barcode.SBarcodeField innerField;
 
-                foreach (SBarcodeField tmpBF in lstBarcodeField)
+                foreach (SBarcodeField field in lstBarcodeField)
                 {
-                    p_barcodeField = new SolreRel.SDK.Barcode.SBarcodeField();
+                    innerField = new SolreRel.SDK.Barcode.SBarcodeField();
 
-                    p_barcodeField.BarcodeType = (SolreRel.SDK.Barcode.EBarcodeType)tmpBF.BarcodeType;
-                    p_barcodeField.Title = tmpBF.Title;
-                    p_barcodeField.Value = tmpBF.Value;
+                    innerField.BarcodeType = (SolreRel.SDK.Barcode.EBarcodeType)field.BarcodeType;
+                    innerField.Title = field.Title;
+                    innerField.Value = field.Value;
 
-                    p_barcodeFields.Add(p_barcodeField);
+                    innerFields.Add(innerField);
                 }
             }
 
-            rV = mN48_Barcode.GetBarcodeFields(strImageFileName, ref p_barcodeFields);
+            result = mN48_Barcode.GetBarcodeFields(strImageFileName, ref innerFields);
 
             // The caller's list is only replaced when the result is non-negative and fields were
             // found. A failed or empty read never wipes what the caller passed in.
-            if (rV > -1 && p_barcodeFields != null && p_barcodeFields.Count > 0)
+            if (result > -1 && innerFields != null && innerFields.Count > 0)
             {
                 // This is a new list, so the list object the caller originally passed is not
                 // modified.
                 lstBarcodeField = new List<SBarcodeField>();
 
-                SBarcodeField p_barcodeField;
+                SBarcodeField field;
 
-                foreach (SolreRel.SDK.Barcode.SBarcodeField tmpBF in p_barcodeFields)
+                foreach (SolreRel.SDK.Barcode.SBarcodeField innerField in innerFields)
                 {
-                    p_barcodeField = new SBarcodeField();
+                    field = new SBarcodeField();
 
-                    p_barcodeField.BarcodeType = (EBarcodeType)tmpBF.BarcodeType;
-                    p_barcodeField.Title = tmpBF.Title;
-                    p_barcodeField.Value = tmpBF.Value;
+                    field.BarcodeType = (EBarcodeType)innerField.BarcodeType;
+                    field.Title = innerField.Title;
+                    field.Value = innerField.Value;
 
-                    lstBarcodeField.Add(p_barcodeField);
+                    lstBarcodeField.Add(field);
                 }
             }
 
-            return rV;
+            return result;
         }
 
 
@@ -86,51 +86,51 @@ namespace SolreRel.SDK.NETStandard2_0.Barcode
         /// </summary>
         public int GetBarcodeFields(ref byte[] ImageByteArray, ref List<SBarcodeField> lstBarcodeField)
         {
-            int rV = -1;
+            int result = -1;
 
-            List<SolreRel.SDK.Barcode.SBarcodeField> p_barcodeFields = new List<SolreRel.SDK.Barcode.SBarcodeField>();
+            List<SolreRel.SDK.Barcode.SBarcodeField> innerFields = new List<SolreRel.SDK.Barcode.SBarcodeField>();
 
             if (lstBarcodeField != null)
             {
-                p_barcodeFields = new List<SolreRel.SDK.Barcode.SBarcodeField>();
+                innerFields = new List<SolreRel.SDK.Barcode.SBarcodeField>();
 
-                SolreRel.SDK.Barcode.SBarcodeField p_barcodeField;
+                SolreRel.SDK.Barcode.SBarcodeField innerField;
 
-                foreach (SBarcodeField tmpBF in lstBarcodeField)
+                foreach (SBarcodeField field in lstBarcodeField)
                 {
-                    p_barcodeField = new SolreRel.SDK.Barcode.SBarcodeField();
+                    innerField = new SolreRel.SDK.Barcode.SBarcodeField();
 
-                    p_barcodeField.BarcodeType = (SolreRel.SDK.Barcode.EBarcodeType)tmpBF.BarcodeType;
-                    p_barcodeField.Title = tmpBF.Title;
-                    p_barcodeField.Value = tmpBF.Value;
+                    innerField.BarcodeType = (SolreRel.SDK.Barcode.EBarcodeType)field.BarcodeType;
+                    innerField.Title = field.Title;
+                    innerField.Value = field.Value;
 
-                    p_barcodeFields.Add(p_barcodeField);
+                    innerFields.Add(innerField);
                 }
             }
 
-            rV = mN48_Barcode.GetBarcodeFields(ref ImageByteArray, ref p_barcodeFields);
+            result = mN48_Barcode.GetBarcodeFields(ref ImageByteArray, ref innerFields);
 
             // As in the file-name overload, a negative result or no fields leaves lstBarcodeField
             // untouched.
-            if (rV > -1 && p_barcodeFields != null && p_barcodeFields.Count > 0)
+            if (result > -1 && innerFields != null && innerFields.Count > 0)
             {
                 lstBarcodeField = new List<SBarcodeField>();
 
-                SBarcodeField p_barcodeField;
+                SBarcodeField field;
 
-                foreach (SolreRel.SDK.Barcode.SBarcodeField tmpBF in p_barcodeFields)
+                foreach (SolreRel.SDK.Barcode.SBarcodeField innerField in innerFields)
                 {
-                    p_barcodeField = new SBarcodeField();
+                    field = new SBarcodeField();
 
-                    p_barcodeField.BarcodeType = (EBarcodeType)tmpBF.BarcodeType;
-                    p_barcodeField.Title = tmpBF.Title;
-                    p_barcodeField.Value = tmpBF.Value;
+                    field.BarcodeType = (EBarcodeType)innerField.BarcodeType;
+                    field.Title = innerField.Title;
+                    field.Value = innerField.Value;
 
-                    lstBarcodeField.Add(p_barcodeField);
+                    lstBarcodeField.Add(field);
                 }
             }
 
-            return rV;
+            return result;
         }
 
 
