@@ -45,7 +45,7 @@ namespace SolreRel.SDK.NETStandard2_0.Authentication
         [System.Diagnostics.CodeAnalysis.SuppressMessage("StyleCop.CSharp.DocumentationRules", "SA1650:Element documentation must be correct", Justification = "<Pending>")]
         public bool AuthenticateDocument(ref NETStandard2_0.Document.SDocumentInfo psDocumentInfo, ref NETStandard2_0.Document.SDocumentInfo psDocumentInfoBack, ref List<NETStandard2_0.Barcode.SBarcodeField> psRawFields, ref List<NETStandard2_0.Magnetic.SMagneticField> sMagneticFields, ref List<SAuthenticationResults> psAuthenticationResults)
         {
-            bool num = false;
+            bool authenticated = false;
 
             SDK.Document.SDocumentInfo lsDocumentInfo = new SDK.Document.SDocumentInfo();
             SDK.Document.SDocumentInfo lsDocumentInfoBack = new SDK.Document.SDocumentInfo();
@@ -168,26 +168,26 @@ namespace SolreRel.SDK.NETStandard2_0.Authentication
 
             // The library may replace any of the ref arguments; only the results list is read back
             // afterwards.
-            num = mN48_Authentication.AuthenticateDocument(ref lsDocumentInfo, ref lsDocumentInfoBack, ref lsRawFields, ref lsMagneticFields, ref lsAuthenticationResults);
+            authenticated = mN48_Authentication.AuthenticateDocument(ref lsDocumentInfo, ref lsDocumentInfoBack, ref lsRawFields, ref lsMagneticFields, ref lsAuthenticationResults);
 
             // When the library returns a null results list, the caller's list is left as it was
             // passed in; otherwise it is replaced with a new list.
             if (lsAuthenticationResults != null)
             {
                 psAuthenticationResults = new List<SAuthenticationResults>();
-                foreach (var loField in lsAuthenticationResults)
+                foreach (var innerResult in lsAuthenticationResults)
                 {
-                    SAuthenticationResults loFieldC = new SAuthenticationResults();
-                    loFieldC.Parameters = loField.Parameters;
-                    loFieldC.Title = loField.Title;
+                    SAuthenticationResults result = new SAuthenticationResults();
+                    result.Parameters = innerResult.Parameters;
+                    result.Title = innerResult.Title;
                     // Numeric cast between enums, so the library's values must match EAuthRes
                     // numerically: 0 pass, -1 fail, -2 attention, -3 unknown.
-                    loFieldC.Value = (EAuthRes)loField.Value;
-                    psAuthenticationResults.Add(loFieldC);
+                    result.Value = (EAuthRes)innerResult.Value;
+                    psAuthenticationResults.Add(result);
                 }
             }
 
-            return num;
+            return authenticated;
         }
     }
 }
