@@ -41,49 +41,48 @@ namespace SolreRel.SDK.NETStandard2_0.ImageAuthentication
         /// <returns>Returns the results for ultraviolet test</returns>
         public SUltravioletDocumentDetectionResult DetectUltraviolet(string TemplateName, EDocumentImageSide eDocumentSide, ref Byte[] FrontUVImage)
         {
-            SUltravioletDocumentDetectionResult _result = new SUltravioletDocumentDetectionResult();
+            SUltravioletDocumentDetectionResult result = new SUltravioletDocumentDetectionResult();
 
             // This instance is overwritten by the call result below, so only its type matters
             // here.
-            SolreRel.SDK.ImageAuthentication.SUltravioletDocumentDetectionResult _NResult = new SolreRel.SDK.ImageAuthentication.SUltravioletDocumentDetectionResult();
+            SolreRel.SDK.ImageAuthentication.SUltravioletDocumentDetectionResult innerResult = new SolreRel.SDK.ImageAuthentication.SUltravioletDocumentDetectionResult();
 
             // The inner call is made with an empty string as its last argument, and FrontUVImage
             // is passed by ref, so the caller's array may be replaced by the one the inner call
             // sets.
-            _NResult = this.mN48_ImageAuthentication.DetectUltraviolet(TemplateName, (SolreRel.SDK.ImageAuthentication.EDocumentImageSide)eDocumentSide, ref FrontUVImage, "");
+            innerResult = this.mN48_ImageAuthentication.DetectUltraviolet(TemplateName, (SolreRel.SDK.ImageAuthentication.EDocumentImageSide)eDocumentSide, ref FrontUVImage, "");
 
-            _result.IsSuccessful = _NResult.IsSuccessful;
-            _result.Confidence = _NResult.Confidence;
-            _result.IsUltravioletFound = _NResult.IsUltravioletFound;
-            _result.TestKind = (EUltravioletDetectionKind)_NResult.TestKind;
+            result.IsSuccessful = innerResult.IsSuccessful;
+            result.Confidence = innerResult.Confidence;
+            result.IsUltravioletFound = innerResult.IsUltravioletFound;
+            result.TestKind = (EUltravioletDetectionKind)innerResult.TestKind;
 
             // A null stamp list from the inner result stays null here rather than becoming an
             // empty list, so callers must check for null; an empty inner list gives an empty list.
-            if (_NResult.StampDetectionResults != null)
+            if (innerResult.StampDetectionResults != null)
             {
-                _result.StampDetectionResults = new List<SUltravioletStampDetectionResult>();
-                SUltravioletStampDetectionResult _Ssdr;
-                foreach (SolreRel.SDK.ImageAuthentication.SUltravioletStampDetectionResult _nsdr in _NResult.StampDetectionResults)
+                result.StampDetectionResults = new List<SUltravioletStampDetectionResult>();
+                SUltravioletStampDetectionResult stamp;
+                foreach (SolreRel.SDK.ImageAuthentication.SUltravioletStampDetectionResult innerStamp in innerResult.StampDetectionResults)
                 {
-                    SolreRel.SDK.ImageAuthentication.SUltravioletStampDetectionResult _sdr = _nsdr;
-                    _Ssdr = new SUltravioletStampDetectionResult();
-                    _Ssdr.Confidence = _sdr.Confidence;
-                    _Ssdr.IsSuccessful = _sdr.IsSuccessful;
-                    _Ssdr.IsUltravioletFound = _sdr.IsUltravioletFound;
+                    stamp = new SUltravioletStampDetectionResult();
+                    stamp.Confidence = innerStamp.Confidence;
+                    stamp.IsSuccessful = innerStamp.IsSuccessful;
+                    stamp.IsUltravioletFound = innerStamp.IsUltravioletFound;
                     // Each rectangle field is copied one by one because the wrapper and inner
                     // rectangle are distinct struct types.
-                    _Ssdr.Location = new SUltravioletStampRectangle();
-                    _Ssdr.Location.Left = _sdr.Location.Left;
-                    _Ssdr.Location.Top = _sdr.Location.Top;
-                    _Ssdr.Location.Width = _sdr.Location.Width;
-                    _Ssdr.Location.Height = _sdr.Location.Height;
+                    stamp.Location = new SUltravioletStampRectangle();
+                    stamp.Location.Left = innerStamp.Location.Left;
+                    stamp.Location.Top = innerStamp.Location.Top;
+                    stamp.Location.Width = innerStamp.Location.Width;
+                    stamp.Location.Height = innerStamp.Location.Height;
                     // The stamp image array is assigned, not copied, so this result and the inner
                     // result refer to the same bytes.
-                    _Ssdr.StampImageBytes = _sdr.StampImageBytes;
-                    _result.StampDetectionResults.Add(_Ssdr);
+                    stamp.StampImageBytes = innerStamp.StampImageBytes;
+                    result.StampDetectionResults.Add(stamp);
                 }
             }
-            return _result;
+            return result;
         }
         #endregion
     }
