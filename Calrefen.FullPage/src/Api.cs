@@ -171,7 +171,7 @@ namespace Calrefen.FullPage
         /// The native argument is ignored; subscribers get only the fact that a document is
         /// present.
         /// </summary>
-        private static void _proxy_OnDocument(ref int foo)
+        private static void _proxy_OnDocument(ref int waitForDocMode)
         {
             var handler = _private_OnDocumentPresent;
             if (handler != null) handler(null, new EventArgs());
@@ -786,7 +786,7 @@ namespace Calrefen.FullPage
         {
             // Counts ':' bytes (58), one per Intel HEX record, so the native side knows the number
             // of lines.
-            int lcount = data.Count(f => f == 58);
+            int lineCount = data.Count(f => f == 58);
 
             GCHandle pinned = GCHandle.Alloc(data, GCHandleType.Pinned);
             try
@@ -794,7 +794,7 @@ namespace Calrefen.FullPage
                 IntPtr ptr = pinned.AddrOfPinnedObject();
                 // The whole byte count is passed; the array must stay pinned until the native
                 // update returns.
-                PsaException.Assert(Dll.UpdateFirmware(ptr, (UIntPtr)data.Count(), lcount, false));
+                PsaException.Assert(Dll.UpdateFirmware(ptr, (UIntPtr)data.Count(), lineCount, false));
             }
             finally
             {
@@ -951,9 +951,9 @@ namespace Calrefen.FullPage
         {
             // -1 is only the starting value; after a successful call the native result replaces
             // it.
-            double out_motion = -1.0;
-            PsaException.Assert(Dll.EstimateDocumentMotion(light, out out_motion));
-            return out_motion;
+            double motion = -1.0;
+            PsaException.Assert(Dll.EstimateDocumentMotion(light, out motion));
+            return motion;
         }
 
         /// <summary>
@@ -1123,11 +1123,11 @@ namespace Calrefen.FullPage
                         // A binary PPM header, "P6", width, height and a max value of 255, is
                         // prepended. For 100×50 it is "P6\n100 50\n255\n", 14 bytes, followed by
                         // the pixel data, which must be 3 bytes per pixel RGB to match.
-                        byte[] data0 = System.Text.Encoding.ASCII.GetBytes(string.Format("P6\n{0} {1}\n255\n", width, height));
-                        byte[] data1 = new byte[data0.Length + data.Length];
-                        System.Buffer.BlockCopy(data0, 0, data1, 0, data0.Length);
-                        System.Buffer.BlockCopy(data, 0, data1, data0.Length, data.Length);
-                        return data1;
+                        byte[] header = System.Text.Encoding.ASCII.GetBytes(string.Format("P6\n{0} {1}\n255\n", width, height));
+                        byte[] ppm = new byte[header.Length + data.Length];
+                        System.Buffer.BlockCopy(header, 0, ppm, 0, header.Length);
+                        System.Buffer.BlockCopy(data, 0, ppm, header.Length, data.Length);
+                        return ppm;
                     }
                 case ImageFileType.Bmp:
                     {

@@ -268,7 +268,7 @@ namespace Calrefen.FullPage
 			{
 				// The array is pinned so the garbage collector cannot move it while the raw
 				// pointers into it are in use.
-				fixed (byte* arrwPtr = data)
+				fixed (byte* dataPtr = data)
 				{
 					for (int i = 0; i < bmp.Height; i++)
 					{
@@ -277,7 +277,7 @@ namespace Calrefen.FullPage
 						// bytes. For example, a width of 3 gives 9 destination bytes per row but a
 						// Stride of 12.
 						byte* srcPtr = (byte*)bmpData.Scan0 + (i * bmpData.Stride);
-						byte* dstPtr = arrwPtr + (i * bmp.Width * 3);
+						byte* dstPtr = dataPtr + (i * bmp.Width * 3);
 						byte* endPtr = dstPtr + (bmp.Width * 3);
 						while (dstPtr < endPtr)
 						{
