@@ -81,7 +81,7 @@ namespace Calrefen.FullPage
             // Native logging is detached first and the old delegate dropped, so a switch of
             // handler never leaves the native side pointing at a released delegate. The level 16
             // passed here applies only while no callback is set.
-            Dll.SetupDebug(null, 16);
+            Dll.SetupDebug(null, (int)LogLevel.Off);
             _logProxyDelegate = null;
 
             useHandler = handler;
