@@ -1250,9 +1250,7 @@ namespace Calrefen.FullPage
             // file format.
             byte[] raw = GetImageBytes(light, optimize, ImageFileType.Raw, clipping, out width, out height);
 
-            Bitmap result = null;
-
-            result = Tools.RawToBitmap(raw, width, height);
+            Bitmap result = Tools.RawToBitmap(raw, width, height);
 
             int pmx, pmy;
             PsaException.Assert(Dll.GetCurrentPixelDensity(out pmx, out pmy));

@@ -422,9 +422,8 @@ namespace Calrefen.FullPage
             return memStream.ToArray();
           }
         }
-        catch(System.Runtime.InteropServices.ExternalException e)
+        catch(System.Runtime.InteropServices.ExternalException)
         {
-          var I = e.GetBaseException();
         }
       }
       return null;
